@@ -134,7 +134,7 @@ namespace Eltenix.SimpleDraw
         {
             // Builds the value for one frame by sampling each child at the same index; the result
             // carries this control's name so the effect can find it by name.
-            nicoAE.Plugin.Utils.ColorPatternOption cpo = new ColorPatternOption();
+            ColorPatternOption cpo = new ColorPatternOption();
             cpo.Mode = ((SelectableProperty)mode.GetProperty(index)).TypeSafeValue;
             cpo.PatternNo = ((SelectableProperty)patternNo.GetProperty(index)).TypeSafeValue;
             cpo.ForeColor = ((ColorProperty)foreColor.GetProperty(index)).TypeSafeValue;

@@ -97,11 +97,19 @@ namespace Eltenix.SimpleDraw {
             return result;
         }
 
+        public KeyFrame[] GetPresetProperty(int index, string propertyName) {
+            throw new NotImplementedException("//GetPresetProperty");
+        }
+
         /// <summary>
         /// Returns false, so no preset is offered.
         /// </summary>
         public bool PresetProperty {
             get { return false; }
+        }
+
+        public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property) {
+            throw new NotImplementedException("//ProcessingAudio");
         }
 
         public Bitmap ProcessingImage(Bitmap image, IEffectProperty[] property) {

@@ -18,7 +18,7 @@ namespace Eltenix.SimpleDraw{
 	/// Editor panel that groups eleven line-style sub-editors under one property and stores all
 	/// their key frames as one nested container.
 	/// </summary>
-	public class LineCapMiterOptionEditControl : ExtendableEditControl {
+	public class LineCapMiterOptionEditControl : ExtendableEditControl, IPropertyEditControl, IExtendEvent, IScalingTimeline, ISynchronizeKeyFrame {
 		
 		private System.ComponentModel.IContainer components;
 		

@@ -84,7 +84,7 @@ namespace Eltenix.SimpleDraw
 		public IEffectProperty[] GetDefaultProperty()
 		{
 			ColorPatternOption ct = new ColorPatternOption();
-			ct.Mode = (int)ColorPatternMode.Solid;
+			ct.Mode = (int)ColorPatternMode.色;
 			return new IEffectProperty[]
 			{
 				new BooleanProperty("有効",true),
@@ -205,7 +205,7 @@ namespace Eltenix.SimpleDraw
 				// covers it.
 				if (!lt2Top)
 				{
-					if (psMode == (int)ColorPatternMode.Solid)
+					if (psMode == (int)ColorPatternMode.色)
 					{
 						// Transparency runs 0–100 and is mapped to alpha 0–255. 100 × 2.55 gives
 						// 255.
@@ -213,7 +213,7 @@ namespace Eltenix.SimpleDraw
 						tGp.FillPolygon(shapeBrush, cnr, fm);
 						shapeBrush.Dispose();
 					}
-					else if (psMode == (int)ColorPatternMode.Pattern)
+					else if (psMode == (int)ColorPatternMode.パターン)
 					{
 						HatchStyle psStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[psPtNo]);
 						var shapeBrush = new HatchBrush(psStyle, Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B), Color.FromArgb((int)(psBaTp * 2.55), psBack.R, psBack.G, psBack.B));
@@ -223,10 +223,10 @@ namespace Eltenix.SimpleDraw
 				}
 				// The outline is skipped at zero width. This also keeps lth out of the divisors in
 				// the dash maths below.
-				if (lth != 0 && ltMode != (int)ColorPatternMode.None)
+				if (lth != 0 && ltMode != (int)ColorPatternMode.なし)
 				{
 					Pen lineBrush;
-					if (ltMode == (int)ColorPatternMode.Solid)
+					if (ltMode == (int)ColorPatternMode.色)
 						lineBrush = new Pen(Color.FromArgb((int)(ltFoTp * 2.55), ltFore.R, ltFore.G, ltFore.B), lth);
 					else
 					{
@@ -270,13 +270,13 @@ namespace Eltenix.SimpleDraw
 				// half of the stroke.
 				if (lt2Top)
 				{
-					if (psMode == (int)ColorPatternMode.Solid)
+					if (psMode == (int)ColorPatternMode.色)
 					{
 						var shapeBrush = new SolidBrush(Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B));
 						tGp.FillPolygon(shapeBrush, cnr, fm);
 						shapeBrush.Dispose();
 					}
-					else if (psMode == (int)ColorPatternMode.Pattern)
+					else if (psMode == (int)ColorPatternMode.パターン)
 					{
 						HatchStyle psStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[psPtNo]);
 						var shapeBrush = new HatchBrush(psStyle, Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B), Color.FromArgb((int)(psBaTp * 2.55), psBack.R, psBack.G, psBack.B));
