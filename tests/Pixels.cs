@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using Eltenix.SimpleDraw;
+using Example;
 using Xunit;
 
 // WinForms and libgdiplus are not safe to use from several threads at once.
@@ -9,11 +11,26 @@ namespace Tests
 {
     static class Pixels
     {
-        // Compositing through a colour matrix may round a channel by a step or two.
-        public static void AssertNear(Color expected, Color actual)
+        // An effect wired by the example host to its defaults, with the settings applied.
+        public static EffectSession Session(string effect, int width, int height, params string[] settings)
         {
-            Assert.True(Math.Abs(expected.A - actual.A) <= 3 && Math.Abs(expected.R - actual.R) <= 3 && Math.Abs(expected.G - actual.G) <= 3 && Math.Abs(expected.B - actual.B) <= 3,
-                "expected " + expected + ", found " + actual);
+            EffectSession session = new EffectSession(EffectSession.CreateEffect(typeof(DrawArc).Assembly, effect), new Size(width, height));
+            foreach (string setting in settings)
+            {
+                session.Apply(setting);
+            }
+            return session;
         }
+
+        // Frame 0 of a new transparent 100x100 frame, drawn by the effect.
+        public static Bitmap Draw(string effect, params string[] settings) => Session(effect, 100, 100, settings).Render(new Bitmap(100, 100), 0);
+
+        public static void AssertUntouched(Color actual) => Assert.Equal(0, actual.A);
+
+        // Compositing through a colour matrix may round a channel by a step or two.
+        public static bool Near(Color expected, Color actual) =>
+            Math.Abs(expected.A - actual.A) <= 3 && Math.Abs(expected.R - actual.R) <= 3 && Math.Abs(expected.G - actual.G) <= 3 && Math.Abs(expected.B - actual.B) <= 3;
+
+        public static void AssertNear(Color expected, Color actual) => Assert.True(Near(expected, actual), "expected " + expected + ", found " + actual);
     }
 }
