@@ -64,5 +64,127 @@ namespace Tests
             Rectangle region = part == "図形の塗りつぶし" ? new Rectangle(30, 30, 40, 40) : new Rectangle(16, 30, 3, 40);
             Assert.Equal(kinds, string.Join(",", Kinds(part, mode, region)));
         }
+
+        [Theory]
+        [InlineData("false", "Blue")]
+        [InlineData("true", "Red")]
+        public void StrokeUnderneathHasItsInnerHalfCoveredByTheFill(string under, string inner)
+        {
+            Bitmap result = Draw("DrawRectangle", "サイズ=60,60", "線の太さ=10", "線を下にする=" + under, "線の塗りつぶし/前景色=Blue", "図形の塗りつぶし/塗りつぶし=1", "図形の塗りつぶし/前景色=Red");
+            AssertNear(Color.FromName(inner), result.GetPixel(23, 50));
+            AssertNear(Color.Blue, result.GetPixel(17, 50));
+        }
+
+        [Fact]
+        public void EvenDashSpreadsTheDashCountOverTheOutline()
+        {
+            Bitmap result = Draw("DrawRectangle", "サイズ=60,60", "線の太さ=4", "線の形/線の形=5", "線の形/均等破線数=4", "線の形/線の比率=1", "線の形/空白の比率=1");
+            // The outline runs clockwise from the top-left corner (20, 20) to (79, 79).
+            Point[] outline = Enumerable.Range(20, 59).Select(x => new Point(x, 20))
+                .Concat(Enumerable.Range(20, 59).Select(y => new Point(79, y)))
+                .Concat(Enumerable.Range(21, 59).Reverse().Select(x => new Point(x, 79)))
+                .Concat(Enumerable.Range(21, 59).Reverse().Select(y => new Point(20, y))).ToArray();
+            bool[] drawn = outline.Select(point => result.GetPixel(point.X, point.Y).A > 128).ToArray();
+            Assert.Equal(4, Enumerable.Range(0, drawn.Length).Count(i => drawn[i] && !drawn[(i + drawn.Length - 1) % drawn.Length]));
+        }
+
+        [Fact]
+        public void InvalidQualityKeepsTheGraphicsDefault()
+        {
+            string[] invalid = new[] { ("補間方法", typeof(InterpolationMode)), ("スムージング", typeof(SmoothingMode)), ("PixelOffset", typeof(PixelOffsetMode)), ("品質", typeof(CompositingQuality)) }
+                .Select(quality => "品質/" + quality.Item1 + "=" + Array.IndexOf(Enum.GetNames(quality.Item2), "Invalid")).ToArray();
+            Bitmap result = Draw("DrawPolygon", invalid.Concat(new[] { "半径=40", "図形の塗りつぶし/塗りつぶし=1", "図形の塗りつぶし/前景色=Red" }).ToArray());
+            AssertNear(Color.Red, result.GetPixel(50, 50));
+            // Smoothing stays off, as a new Graphics has it, so no edge pixel is part-covered.
+            Assert.DoesNotContain(Enumerable.Range(0, 100).SelectMany(x => Enumerable.Range(0, 100).Select(y => result.GetPixel(x, y).A)), alpha => alpha > 8 && alpha < 247);
+        }
+
+        [Fact]
+        public void AlphaChannelInvertedShowsAlphaAsInverseGrey()
+        {
+            Bitmap result = Session("AlphaChannel", 100, 100, "反転=true").Render(AlphaSteps(), 0);
+            AssertNear(Color.White, result.GetPixel(20, 50));
+            AssertNear(Color.FromArgb(155, 155, 155), result.GetPixel(55, 50));
+            AssertNear(Color.Black, result.GetPixel(85, 50));
+        }
+
+        [Fact]
+        public void ColorTilePutsTileOneTopLeftAndBottomRight()
+        {
+            Bitmap result = Draw("DrawColorTile", "タイルサイズ=40,40", "タイル１の設定/前景色=Red", "タイル２の設定/前景色=Blue");
+            AssertNear(Color.Red, result.GetPixel(10, 10));
+            AssertNear(Color.Red, result.GetPixel(50, 50));
+            AssertNear(Color.Blue, result.GetPixel(50, 10));
+            AssertNear(Color.Blue, result.GetPixel(10, 50));
+        }
+
+        // A timeline whose frame N is a shade of red, 40 x N.
+        class ShadedTimeline : ITimeline
+        {
+            public TimelineFrame GetImage(int index, bool useEffect)
+            {
+                Bitmap image = new Bitmap(4, 4);
+                using (Graphics graphics = Graphics.FromImage(image))
+                {
+                    graphics.Clear(Color.FromArgb(40 * index, 0, 0));
+                }
+                return new TimelineFrame(image);
+            }
+        }
+
+        [Theory]
+        [InlineData(0, 3)]
+        [InlineData(2, 1)]
+        public void ImageTileReadsTheTimelinesFrameOrTheOneBeforeTheSpecified(int specified, int read)
+        {
+            EffectSession session = Session("DrawImageTile", 100, 100, "指定フレーム=" + specified);
+            session.FindEditor("イメージ").SetKeyFrames(new[] { new KeyFrame { Property = new TimelineProperty("イメージ", session) { Timeline = new ShadedTimeline() } } });
+            AssertNear(Color.FromArgb(40 * read, 0, 0), session.Render(new Bitmap(100, 100), 3).GetPixel(50, 50));
+        }
+
+        [Theory]
+        [InlineData("4,0", 40, 25)]
+        [InlineData("4,2", 25, 40)]
+        public void MeshDividesTheFrameOnlyWhenBothCountsAreSet(string division, int lineX, int clearX)
+        {
+            Bitmap result = Draw("DrawMesh", "メッシュ間隔=40,40", "アイテム分割=" + division, "線の色=Red", "線の太さ=2");
+            AssertNear(Color.Red, result.GetPixel(lineX, 10));
+            AssertUntouched(result.GetPixel(clearX, 10));
+        }
+
+        static Color At(Bitmap image, double degrees, double radius) =>
+            image.GetPixel((int)Math.Round(50 + radius * Math.Cos(degrees * Math.PI / 180)), (int)Math.Round(50 + radius * Math.Sin(degrees * Math.PI / 180)));
+
+        [Fact]
+        public void PolygonCornerCountGivesItsCorners()
+        {
+            Bitmap result = Draw("DrawPolygon", "角数=5", "半径=40", "線の塗りつぶし/塗りつぶし=0", "図形の塗りつぶし/塗りつぶし=1", "図形の塗りつぶし/前景色=Red");
+            for (int corner = 0; corner < 5; corner++)
+            {
+                AssertNear(Color.Red, At(result, -90 + 72 * corner, 36));
+                AssertUntouched(At(result, -90 + 72 * corner + 36, 36));
+            }
+        }
+
+        [Theory]
+        [InlineData("false", true)]
+        [InlineData("true", false)]
+        public void ArcOnlyLeavesOutTheRadii(string arcOnly, bool radii)
+        {
+            Bitmap result = Draw("DrawArc", "サイズ=60,60", "円弧のみ=" + arcOnly, "線の塗りつぶし/前景色=Red");
+            AssertNear(Color.Red, result.GetPixel(80, 50));
+            Assert.Equal(radii, Near(Color.Red, result.GetPixel(50, 35)));
+            Assert.Equal(radii, Near(Color.Red, result.GetPixel(50, 65)));
+        }
+
+        [Fact]
+        public void CrossOffsetsMoveTheLines()
+        {
+            Bitmap result = Draw("DrawCross", "線の太さ=4", "縦線オフセット(%)=50", "横線オフセット(%)=-50", "線の塗りつぶし/前景色=Red");
+            AssertNear(Color.Red, result.GetPixel(62, 70));
+            AssertUntouched(result.GetPixel(50, 70));
+            AssertNear(Color.Red, result.GetPixel(30, 37));
+            AssertUntouched(result.GetPixel(30, 50));
+        }
     }
 }

@@ -12,14 +12,10 @@ namespace Tests
         [Fact]
         public void AlphaChannelShowsAlphaAsGrey()
         {
-            Bitmap frame = new Bitmap(100, 100);
-            using (Graphics graphics = Graphics.FromImage(frame))
-            {
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(255, Color.Red)), 50, 0, 50, 100);
-            }
-            Bitmap result = Session("AlphaChannel", 100, 100).Render(frame, 0);
-            AssertNear(Color.Black, result.GetPixel(25, 50));
-            AssertNear(Color.White, result.GetPixel(75, 50));
+            Bitmap result = Session("AlphaChannel", 100, 100).Render(AlphaSteps(), 0);
+            AssertNear(Color.Black, result.GetPixel(20, 50));
+            AssertNear(Color.FromArgb(100, 100, 100), result.GetPixel(55, 50));
+            AssertNear(Color.White, result.GetPixel(85, 50));
         }
 
         [Fact]

@@ -25,6 +25,18 @@ namespace Tests
         // Frame 0 of a new transparent 100x100 frame, drawn by the effect.
         public static Bitmap Draw(string effect, params string[] settings) => Session(effect, 100, 100, settings).Render(new Bitmap(100, 100), 0);
 
+        // A frame with three columns of red: alpha 0 up to x 40, alpha 100 up to x 70, then opaque.
+        public static Bitmap AlphaSteps()
+        {
+            Bitmap frame = new Bitmap(100, 100);
+            using (Graphics graphics = Graphics.FromImage(frame))
+            {
+                graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, Color.Red)), 40, 0, 30, 100);
+                graphics.FillRectangle(Brushes.Red, 70, 0, 30, 100);
+            }
+            return frame;
+        }
+
         public static void AssertUntouched(Color actual) => Assert.Equal(0, actual.A);
 
         // Compositing through a colour matrix may round a channel by a step or two.
