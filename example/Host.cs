@@ -82,8 +82,12 @@ namespace Example
         {
             string[] parts = name.Split(new[] { '/' }, 2);
             IPropertyEditControl editor = Find(Editors, parts[0]);
-            return parts.Length == 1 ? editor : Find(((Control)editor).Controls.OfType<IPropertyEditControl>(), parts[1]);
+            return parts.Length == 1 ? editor : FindOnPanel(editor, parts[1]);
         }
+
+        /// <summary>The sub-editor with that label on an option editor's panel.</summary>
+        public static IPropertyEditControl FindOnPanel(IPropertyEditControl group, string label) =>
+            Find(((Control)group).Controls.OfType<IPropertyEditControl>(), label);
 
         private static IPropertyEditControl Find(IEnumerable<IPropertyEditControl> editors, string name)
         {
@@ -200,7 +204,8 @@ namespace Example
         /// <summary>The frame drawn by the effect with its properties at that frame.</summary>
         public Bitmap Render(Bitmap image, int frame) => Effect.ProcessingImage(image, PropertiesAt(frame));
 
-        private static T Copy<T>(T graph)
+        /// <summary>A deep copy, made as the host saves and loads keyframes.</summary>
+        public static T Copy<T>(T graph)
         {
             BinaryFormatter formatter = new BinaryFormatter();
             using (MemoryStream stream = new MemoryStream())

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
-using System.Windows.Forms;
 using Eltenix.SimpleDraw;
+using Example;
 using nicoAE.Plugin.Interface;
 using nicoAE.Plugin.Property;
 using nicoAE.Plugin.Utils;
@@ -41,22 +39,11 @@ namespace Tests
             return editor;
         }
 
-        static T Roundtrip<T>(T graph)
-        {
-            BinaryFormatter formatter = new BinaryFormatter();
-            using (MemoryStream stream = new MemoryStream())
-            {
-                formatter.Serialize(stream, graph);
-                stream.Position = 0;
-                return (T)formatter.Deserialize(stream);
-            }
-        }
-
         // Choice 3 set as a keyframe at frame 5 on the named sub-editor.
         static void SetChoiceAtFrame5(IPropertyEditControl editor, string sub)
         {
-            IPropertyEditControl subEditor = ((Control)editor).Controls.OfType<IPropertyEditControl>().Single(c => c.PropertyName == sub);
-            SelectableProperty choice = Roundtrip((SelectableProperty)subEditor.GetProperty(0));
+            IPropertyEditControl subEditor = EffectSession.FindOnPanel(editor, sub);
+            SelectableProperty choice = EffectSession.Copy((SelectableProperty)subEditor.GetProperty(0));
             choice.TypeSafeValue = 3;
             subEditor.SetKeyFrames(subEditor.GetKeyFrames().Concat(new[] { new KeyFrame { Frame = 5, Property = choice } }).ToArray());
         }
@@ -75,7 +62,7 @@ namespace Tests
             Assert.DoesNotContain(Editors[name].text + "\n", Text(editor, 4));
 
             IPropertyEditControl loaded = WithDefault(name);
-            loaded.SetKeyFrames(Roundtrip(editor.GetKeyFrames()));
+            loaded.SetKeyFrames(EffectSession.Copy(editor.GetKeyFrames()));
             Assert.Contains(Editors[name].text + "\n", Text(loaded, 5));
             Assert.DoesNotContain(Editors[name].text + "\n", Text(loaded, 4));
         }
