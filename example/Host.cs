@@ -145,9 +145,9 @@ namespace Example
                 case float _: return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
                 case int _: return int.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
                 case Color _: return ReadColor(text);
-                case PointF _: return new PointF(ReadPair(text)[0], ReadPair(text)[1]);
-                case SizeF _: return new SizeF(ReadPair(text)[0], ReadPair(text)[1]);
-                case Size _: return new Size(checked((int)ReadPair(text)[0]), checked((int)ReadPair(text)[1]));
+                case PointF _: return ReadPair(text);
+                case SizeF _: return new SizeF(ReadPair(text));
+                case Size _: return Size.Round(new SizeF(ReadPair(text)));
                 default: throw new FormatException("this setting groups others; name one of them as GROUP/LABEL");
             }
         }
@@ -166,14 +166,14 @@ namespace Example
             return named;
         }
 
-        private static float[] ReadPair(string text)
+        private static PointF ReadPair(string text)
         {
             string[] parts = text.Split(',');
             if (parts.Length != 2)
             {
                 throw new FormatException("write two numbers as x,y");
             }
-            return parts.Select(part => float.Parse(part, NumberStyles.Float, CultureInfo.InvariantCulture)).ToArray();
+            return new PointF(float.Parse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture), float.Parse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture));
         }
 
         /// <summary>Every editor's keyframes, by editor name, saved as the host saves a project.</summary>
