@@ -54,7 +54,7 @@ namespace nicoAE.Plugin.Controls
         public BooleanEditControl(string name) : base(name) { }
     }
 
-    /// <summary>A switch that starts off.</summary>
+    /// <summary>An on/off switch, as BooleanEditControl.</summary>
     public class ReverseEditControl : PropertyEditSkeleton
     {
         public ReverseEditControl(string name) : base(name) { }

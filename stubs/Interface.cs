@@ -54,12 +54,12 @@ namespace nicoAE.Plugin.Interface
     {
     }
 
-    /// <summary>Marks an editor whose keyframes follow a scaled timeline.</summary>
+    /// <summary>Listed by the option editors; the stand-in asks nothing of it.</summary>
     public interface IScalingTimeline
     {
     }
 
-    /// <summary>Marks an editor whose keyframes are kept in step with the others.</summary>
+    /// <summary>Listed by the option editors; the stand-in asks nothing of it.</summary>
     public interface ISynchronizeKeyFrame
     {
     }
