@@ -35,6 +35,8 @@ namespace nicoAE.Plugin.Property
         protected virtual T Bound(T candidate) => candidate;
 
         protected static float Clamp(float candidate, float max, float min) => Math.Max(min, Math.Min(max, candidate));
+
+        protected static int Clamp(int candidate, int max, int min) => Math.Max(min, Math.Min(max, candidate));
     }
 
     [Serializable]
@@ -82,7 +84,7 @@ namespace nicoAE.Plugin.Property
             TypeSafeValue = value;
         }
 
-        protected override int Bound(int candidate) => Math.Max(min, Math.Min(max, candidate));
+        protected override int Bound(int candidate) => Clamp(candidate, max, min);
     }
 
     /// <summary>The index of one of its choices.</summary>
@@ -97,7 +99,7 @@ namespace nicoAE.Plugin.Property
             TypeSafeValue = index;
         }
 
-        protected override int Bound(int candidate) => Math.Max(0, Math.Min(choices.Length - 1, candidate));
+        protected override int Bound(int candidate) => Clamp(candidate, choices.Length - 1, 0);
     }
 
     [Serializable]
@@ -157,7 +159,7 @@ namespace nicoAE.Plugin.Property
         public int Width => TypeSafeValue.Width;
         public int Height => TypeSafeValue.Height;
 
-        protected override Size Bound(Size candidate) => new Size(Math.Max(minWidth, Math.Min(maxWidth, candidate.Width)), Math.Max(minHeight, Math.Min(maxHeight, candidate.Height)));
+        protected override Size Bound(Size candidate) => new Size(Clamp(candidate.Width, maxWidth, minWidth), Clamp(candidate.Height, maxHeight, minHeight));
     }
 
     /// <summary>An angle in degrees, told as whole turns (Rotate) and the degrees left over (Angle).</summary>
