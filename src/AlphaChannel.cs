@@ -102,6 +102,7 @@ namespace Eltenix.SimpleDraw {
 					g.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imgattribute);
 				}
 				g.Dispose();
+				imgattribute.Dispose();
 			}
 			return image;
 		}

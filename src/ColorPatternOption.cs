@@ -17,7 +17,7 @@ namespace Eltenix.SimpleDraw
         private int patternNo;//0全パターンから例えばDot
         private Color foreColor;//塗りつぶし色
         /// <summary>
-        /// Despite the name, this is opacity in 0–100, scaled to alpha by × 2.55.
+        /// Despite the name, this is opacity in 0–100, scaled to alpha by × 255 / 100.
         /// </summary>
         private float foreTransparency;//色の不透明度
         private Color backColor;//背景色

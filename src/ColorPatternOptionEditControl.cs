@@ -156,7 +156,7 @@ namespace Eltenix.SimpleDraw
             patternNo.SetDefaultProperty(new SelectableProperty(patternNo.PropertyName, Enum.GetNames(typeof(HatchStyle)), prop.PatternNo));
             foreColor.SetDefaultProperty(new ColorProperty(foreColor.PropertyName, prop.ForeColor));
             // Opacities are limited to 0..100, the range the effect converts to alpha by
-            // multiplying by 2.55.
+            // multiplying by 255 / 100.
             foreTransparency.SetDefaultProperty(new SingleProperty(foreTransparency.PropertyName, prop.ForeTransparency, 100, 0));
             backColor.SetDefaultProperty(new ColorProperty(backColor.PropertyName, prop.BackColor));
             backTransparency.SetDefaultProperty(new SingleProperty(backTransparency.PropertyName, prop.BackTransparency, 100, 0));

@@ -201,7 +201,7 @@ namespace Eltenix.SimpleDraw
                 // Offscreen canvas padded by twice the line width on each side (4 × width in
                 // total), so a thick stroke drawn around a pie placed at (2w, 2w) is not clipped.
                 // For example, size 100×100 with width 5 gives a 120×120 bitmap.
-                Bitmap npic = new Bitmap((int)(sizeW + sLineW * 4), (int)(sizeH + sLineW * 4));
+                Bitmap npic = new Bitmap(Math.Max(1, (int)(sizeW + sLineW * 4)), Math.Max(1, (int)(sizeH + sLineW * 4)));
                 Graphics objImg = Graphics.FromImage(npic);
                 if (!interModeNameList[interpM].Equals("Invalid"))
                 { objImg.InterpolationMode = (InterpolationMode)Enum.Parse(typeof(InterpolationMode), interModeNameList[interpM]); }
@@ -216,9 +216,9 @@ namespace Eltenix.SimpleDraw
                 {
                     if (figCoMode == 1)
                     {
-                        // Transparency is stored as 0–100; × 2.55 maps it to alpha 0–255, for
+                        // Transparency is stored as 0–100; × 255 / 100 maps it to alpha 0–255, for
                         // example 100 gives 255.
-                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(figCoFTr * 2.55), figCoFo.R, figCoFo.G, figCoFo.B));
+                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B));
                         // Start and sweep both combine full turns (Rotate × 360) with the residual
                         // Angle in degrees. The same expression must stay identical across every
                         // FillPie, DrawArc and DrawPie call so that fill and outline line up.
@@ -229,7 +229,7 @@ namespace Eltenix.SimpleDraw
                     {
                         
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[figCoPatNo]);
-                        HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(figCoFTr * 2.55), figCoFo.R, figCoFo.G, figCoFo.B), Color.FromArgb((int)(figCoBTr * 2.55), figCoBa.R, figCoBa.G, figCoBa.B));
+                        HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B), Color.FromArgb((int)(figCoBTr * 255 / 100), figCoBa.R, figCoBa.G, figCoBa.B));
                         objImg.FillPie(brushPat, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brushPat.Dispose();
                     }
@@ -240,13 +240,14 @@ namespace Eltenix.SimpleDraw
                     // Any non-zero mode other than 1 is treated as a pattern.
                     if (lineCoMode == 1)
                     {
-                        pen = new Pen(Color.FromArgb((int)(lineCoFTr * 2.55), lineCoFo.R, lineCoFo.G, lineCoFo.B), sLineW);
+                        pen = new Pen(Color.FromArgb((int)(lineCoFTr * 255 / 100), lineCoFo.R, lineCoFo.G, lineCoFo.B), sLineW);
                     }
                     else
                     {
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[lineCoPatNo]);
-                        HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(lineCoFTr * 2.55), lineCoFo.R, lineCoFo.G, lineCoFo.B), Color.FromArgb((int)(lineCoBTr * 2.55), lineCoBa.R, lineCoBa.G, lineCoBa.B));
+                        HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(lineCoFTr * 255 / 100), lineCoFo.R, lineCoFo.G, lineCoFo.B), Color.FromArgb((int)(lineCoBTr * 255 / 100), lineCoBa.R, lineCoBa.G, lineCoBa.B));
                         pen = new Pen(brushPat, sLineW);
+                        brushPat.Dispose();
                     }
                     switch (dashStyle)
                     {
@@ -285,8 +286,8 @@ namespace Eltenix.SimpleDraw
                                     // The arc length covered by the sweep is split into avDashNum
                                     // repeats of (avDashLine + avDashSp) units. Lsp is the length
                                     // of one unit, so dashes come out evenly spaced along the
-                                    // curve. The sweep uses Angle only and ignores whole turns.
-                                    Lsp = c * (angleSW / 360) / avDashNum / (avDashLine + avDashSp);
+                                    // curve. The sweep counts whole turns as the drawing does.
+                                    Lsp = c * ((rotateSW * 360 + angleSW) / 360) / avDashNum / (avDashLine + avDashSp);
                                 }
                                 else
                                 {
@@ -294,7 +295,7 @@ namespace Eltenix.SimpleDraw
                                     // A pie outline also includes the two radii; their sum is
                                     // approximated as the mean of width and height. Zero avDashNum
                                     // or zero avDashLine + avDashSp divides by zero here.
-                                    Lsp = ((sizeW + sizeH) / 2 + c * (angleSW / 360)) / avDashNum / (avDashLine + avDashSp);
+                                    Lsp = ((sizeW + sizeH) / 2 + c * ((rotateSW * 360 + angleSW) / 360)) / avDashNum / (avDashLine + avDashSp);
                                 }
                                 // GDI+ dash lengths are multiples of the pen width, so the pixel
                                 // lengths are divided by sLineW. For example, Lsp = 10, line 3 and
@@ -327,7 +328,7 @@ namespace Eltenix.SimpleDraw
                 {
                     if (figCoMode == 1)
                     {
-                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(figCoFTr * 2.55), figCoFo.R, figCoFo.G, figCoFo.B));
+                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B));
                         objImg.FillPie(brush, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brush.Dispose();
                     }
@@ -335,7 +336,7 @@ namespace Eltenix.SimpleDraw
                     {
 
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[figCoPatNo]);
-                        HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(figCoFTr * 2.55), figCoFo.R, figCoFo.G, figCoFo.B), Color.FromArgb((int)(figCoBTr * 2.55), figCoBa.R, figCoBa.G, figCoBa.B));
+                        HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B), Color.FromArgb((int)(figCoBTr * 255 / 100), figCoBa.R, figCoBa.G, figCoBa.B));
                         objImg.FillPie(brushPat, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brushPat.Dispose();
                     }
@@ -362,6 +363,7 @@ namespace Eltenix.SimpleDraw
 
                 npic.Dispose();
                 objImg.Dispose();
+                imgaAttr.Dispose();
             }
             // The marker is drawn even when the shape itself was skipped for zero size, scale or
             // opacity.

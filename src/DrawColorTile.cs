@@ -163,9 +163,9 @@ namespace Eltenix.SimpleDraw
             {
                 // The source bitmap is a 2x2 block of tiles: tile 1 on the top-left and
                 // bottom-right cells, tile 2 on the other two, so wrapping it yields the
-                // checkerboard. Sizes are truncated to int, so a tile width of 0 or below 0.5
-                // gives a zero-width bitmap, which the Bitmap constructor rejects.
-                Bitmap patternSrc = new Bitmap((int)(tileWidth * 2), (int)(tileHeight * 2));
+                // checkerboard. Sizes are truncated to int but kept to at least one pixel, since
+                // the Bitmap constructor rejects a zero width (a tile size of 0 or below 0.5).
+                Bitmap patternSrc = new Bitmap(Math.Max(1, (int)(tileWidth * 2)), Math.Max(1, (int)(tileHeight * 2)));
                 {
                     Graphics g = Graphics.FromImage(patternSrc);
                     // SourceCopy writes the brush alpha straight into the bitmap instead of
@@ -177,10 +177,10 @@ namespace Eltenix.SimpleDraw
                     // transparent.
                     if (mode1 == 1)
                     {
-                        // Opacity is a percentage 0..100 scaled to alpha 0..255, e.g. 50 * 2.55 =
+                        // Opacity is a percentage 0..100 scaled to alpha 0..255, e.g. 50 * 255 / 100 =
                         // 127.5, truncated to 127. Values above 100 would exceed 255 and make
                         // FromArgb throw.
-                        SolidBrush sb = new SolidBrush(Color.FromArgb((int)(fore1per * 2.55), front1.R, front1.G, front1.B));
+                        SolidBrush sb = new SolidBrush(Color.FromArgb((int)(fore1per * 255 / 100), front1.R, front1.G, front1.B));
                         g.FillRectangle(sb, 0,0,tileWidth,tileHeight);
                         g.FillRectangle(sb, tileWidth, tileHeight, tileWidth, tileHeight);
 
@@ -194,8 +194,8 @@ namespace Eltenix.SimpleDraw
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patterns[pat1]);
 
                         HatchBrush hb = new HatchBrush(hs
-                            ,Color.FromArgb((int)(fore1per * 2.55), front1.R, front1.G, front1.B)
-                            ,Color.FromArgb((int)(back1per * 2.55), back1.R, back1.G, back1.B)
+                            ,Color.FromArgb((int)(fore1per * 255 / 100), front1.R, front1.G, front1.B)
+                            ,Color.FromArgb((int)(back1per * 255 / 100), back1.R, back1.G, back1.B)
                             );
 
                         g.FillRectangle(hb, 0,0,tileWidth,tileHeight);
@@ -206,7 +206,7 @@ namespace Eltenix.SimpleDraw
                     if (mode2 == 1)
                     {
 
-                        SolidBrush sb = new SolidBrush(Color.FromArgb((int)(fore2per * 2.55), front2.R, front2.G, front2.B));
+                        SolidBrush sb = new SolidBrush(Color.FromArgb((int)(fore2per * 255 / 100), front2.R, front2.G, front2.B));
                         g.FillRectangle(sb, tileWidth, 0, tileWidth, tileHeight);
                         g.FillRectangle(sb, 0, tileHeight, tileWidth, tileHeight);
 
@@ -217,8 +217,8 @@ namespace Eltenix.SimpleDraw
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patterns[pat2]);
 
                         HatchBrush hb = new HatchBrush(hs
-                            , Color.FromArgb((int)(fore2per * 2.55), front2.R, front2.G, front2.B)
-                            , Color.FromArgb((int)(back2per * 2.55), back2.R, back2.G, back2.B)
+                            , Color.FromArgb((int)(fore2per * 255 / 100), front2.R, front2.G, front2.B)
+                            , Color.FromArgb((int)(back2per * 255 / 100), back2.R, back2.G, back2.B)
                             );
                         g.FillRectangle(hb, tileWidth, 0, tileWidth, tileHeight);
                         g.FillRectangle(hb, 0, tileHeight, tileWidth, tileHeight);

@@ -207,13 +207,14 @@ namespace Eltenix.SimpleDraw
 				if (mode == 1) {
 					// Transparency runs from 0 to 100 and becomes alpha from 0 to 255. For
 					// example, 100 gives 255 and 50 gives 127.
-					pen = new Pen (Color.FromArgb ((int)(foreTransparency * 2.55), (int)foreColor.R, (int)foreColor.G, (int)foreColor.B), lineWidth);
+					pen = new Pen (Color.FromArgb ((int)(foreTransparency * 255 / 100), (int)foreColor.R, (int)foreColor.G, (int)foreColor.B), lineWidth);
 				} else {
 					// Any mode other than 0 or 1 uses the hatch pattern, with a fore colour and a
 					// back colour.
 					HatchStyle hatchStyle = (HatchStyle)Enum.Parse (typeof(HatchStyle), this.patternNameList [patternNo]);
-					HatchBrush brush = new HatchBrush (hatchStyle, Color.FromArgb ((int)(foreTransparency * 2.55), (int)foreColor.R, (int)foreColor.G, (int)foreColor.B), Color.FromArgb ((int)(backTransparency * 2.55), (int)backColor.R, (int)backColor.G, (int)backColor.B));
+					HatchBrush brush = new HatchBrush (hatchStyle, Color.FromArgb ((int)(foreTransparency * 255 / 100), (int)foreColor.R, (int)foreColor.G, (int)foreColor.B), Color.FromArgb ((int)(backTransparency * 255 / 100), (int)backColor.R, (int)backColor.G, (int)backColor.B));
 					pen = new Pen (brush, lineWidth);
+					brush.Dispose ();
 				}
 				int dashStyleIndex = dashStyle;
 				switch (dashStyleIndex) {
@@ -292,6 +293,7 @@ namespace Eltenix.SimpleDraw
 				graphics.DrawImage (crossBitmap, new Rectangle ((int)(positionX - crossBitmap.Width / 2), (int)(positionY - crossBitmap.Height / 2), crossBitmap.Width, crossBitmap.Height), 0, 0, crossBitmap.Width, crossBitmap.Height, GraphicsUnit.Pixel, imageAttributes);
 				crossBitmap.Dispose ();
 				crossGraphics.Dispose ();
+				imageAttributes.Dispose ();
 			}
 			// The marker depends only on enabled and the marker flag. It still appears when the
 			// cross itself was skipped.

@@ -206,7 +206,7 @@ namespace Eltenix.SimpleDraw
 					// The bitmap is padded by one line thickness on each side so the stroke is not
 					// clipped. For example, 100x100 with thickness 5 gives 110x110, and the
 					// ellipse is drawn at offset (5,5).
-					Bitmap drawImage = new Bitmap((int)(propWidth + propLineThickness * 2), (int)(propHeight + propLineThickness * 2));//円を描画するためのBitmap作成
+					Bitmap drawImage = new Bitmap(Math.Max(1, (int)(propWidth + propLineThickness * 2)), Math.Max(1, (int)(propHeight + propLineThickness * 2)));//円を描画するためのBitmap作成
 					Graphics drawGraph = Graphics.FromImage(drawImage);
 					if (!(interModeNameList[propInterMode].Equals("Invalid")))
 						drawGraph.InterpolationMode = (InterpolationMode)Enum.Parse(typeof(InterpolationMode), interModeNameList[propInterMode]);
@@ -224,16 +224,16 @@ namespace Eltenix.SimpleDraw
 						if (propFillPattern == 1)
 						{
 							// Opacity is 0–100 and is scaled to an alpha of 0–255 by multiplying
-							// by 2.55. For example, 100 becomes 255 and 50 becomes 127 after
+							// by 255 / 100. For example, 100 becomes 255 and 50 becomes 127 after
 							// truncation.
-							var fillBrush = new SolidBrush(Color.FromArgb((int)(propFillForeOpacity * 2.55), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B));
+							var fillBrush = new SolidBrush(Color.FromArgb((int)(propFillForeOpacity * 255 / 100), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B));
 							drawGraph.FillEllipse(fillBrush, propLineThickness, propLineThickness, propWidth, propHeight);
 							fillBrush.Dispose();
 						}
 						else if (propFillPattern == 2)
 						{
 							var patternStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[propFillPatternNo]);
-							var fillBrush = new HatchBrush(patternStyle, Color.FromArgb((int)(propFillForeOpacity * 2.55), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B), Color.FromArgb((int)(propFillBackOpacity * 2.55), propFillBackColor.R, propFillBackColor.G, propFillBackColor.B));
+							var fillBrush = new HatchBrush(patternStyle, Color.FromArgb((int)(propFillForeOpacity * 255 / 100), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B), Color.FromArgb((int)(propFillBackOpacity * 255 / 100), propFillBackColor.R, propFillBackColor.G, propFillBackColor.B));
 							drawGraph.FillEllipse(fillBrush, propLineThickness, propLineThickness, propWidth, propHeight);
 							fillBrush.Dispose();
 						}
@@ -245,13 +245,14 @@ namespace Eltenix.SimpleDraw
 						Pen outlinePen;
 						if (propLinePattern == 1)
 						{
-							outlinePen = new Pen(Color.FromArgb((int)(propLineForeOpacity * 2.55), propLineForeColor.R, propLineForeColor.G, propLineForeColor.B), propLineThickness);
+							outlinePen = new Pen(Color.FromArgb((int)(propLineForeOpacity * 255 / 100), propLineForeColor.R, propLineForeColor.G, propLineForeColor.B), propLineThickness);
 						}
 						else
 						{
 							var patternStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[propLinePatternNo]);
-							var drawBrush = new HatchBrush(patternStyle, Color.FromArgb((int)(propLineForeOpacity * 2.55), propLineForeColor.R, propLineForeColor.G, propLineForeColor.B), Color.FromArgb((int)(propLineBackOpacity * 2.55), propLineBackColor.R, propLineBackColor.G, propLineBackColor.B));
+							var drawBrush = new HatchBrush(patternStyle, Color.FromArgb((int)(propLineForeOpacity * 255 / 100), propLineForeColor.R, propLineForeColor.G, propLineForeColor.B), Color.FromArgb((int)(propLineBackOpacity * 255 / 100), propLineBackColor.R, propLineBackColor.G, propLineBackColor.B));
 							outlinePen = new Pen(drawBrush, propLineThickness);
+							drawBrush.Dispose();
 						}
 
 						switch (propDashStyle)
@@ -308,14 +309,14 @@ namespace Eltenix.SimpleDraw
 					{
 						if (propFillPattern == 1)
 						{
-							var fillBrush = new SolidBrush(Color.FromArgb((int)(propFillForeOpacity * 2.55), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B));
+							var fillBrush = new SolidBrush(Color.FromArgb((int)(propFillForeOpacity * 255 / 100), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B));
 							drawGraph.FillEllipse(fillBrush, propLineThickness, propLineThickness, propWidth, propHeight);
 							fillBrush.Dispose();
 						}
 						else if (propFillPattern == 2)
 						{
 							var patternStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[propFillPatternNo]);
-							var fillBrush = new HatchBrush(patternStyle, Color.FromArgb((int)(propFillForeOpacity * 2.55), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B), Color.FromArgb((int)(propFillBackOpacity * 2.55), propFillBackColor.R, propFillBackColor.G, propFillBackColor.B));
+							var fillBrush = new HatchBrush(patternStyle, Color.FromArgb((int)(propFillForeOpacity * 255 / 100), propFillForeColor.R, propFillForeColor.G, propFillForeColor.B), Color.FromArgb((int)(propFillBackOpacity * 255 / 100), propFillBackColor.R, propFillBackColor.G, propFillBackColor.B));
 							drawGraph.FillEllipse(fillBrush, propLineThickness, propLineThickness, propWidth, propHeight);
 							fillBrush.Dispose();
 						}
@@ -347,6 +348,7 @@ namespace Eltenix.SimpleDraw
 					graph.DrawImage(drawImage, new Rectangle((int)(propPosX - (drawImage.Width / 2)), (int)(propPosY - (drawImage.Height / 2)), drawImage.Width, drawImage.Height), 0, 0, drawImage.Width, drawImage.Height, GraphicsUnit.Pixel, atr);
 					drawImage.Dispose();
 					drawGraph.Dispose();
+					atr.Dispose();
 				}
 			}
 

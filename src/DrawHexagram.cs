@@ -284,7 +284,7 @@ namespace Eltenix.SimpleDraw
             {
                 #region GTRO
                 //六角形を書くキャンバスを作製
-                Bitmap hexaImg = new Bitmap((int)(radius * 2 + loWidth * 4), (int)(radius * 2 + loWidth * 4));
+                Bitmap hexaImg = new Bitmap(Math.Max(1, (int)(radius * 2 + loWidth * 4)), Math.Max(1, (int)(radius * 2 + loWidth * 4)));
                 Graphics hexGr = Graphics.FromImage(hexaImg);
                 // The same quality settings go on the off-screen canvas, because anti-aliasing of
                 // the star's edges is decided when it is drawn there. The settings on g only
@@ -345,17 +345,17 @@ namespace Eltenix.SimpleDraw
                     // ColorNone in GetDefaultProperty.
                     if (hlPatternMode==1)
                     {
-                        // Transparency runs from 0 to 100, and multiplying by 2.55 maps it to an
+                        // Transparency runs from 0 to 100, and multiplying by 255 / 100 maps it to an
                         // alpha from 0 to 255. Example: 50 gives (int)127.5 = 127.
-                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(hlForeTrans * 2.55), hlForeColor.R, hlForeColor.G, hlForeColor.B));
+                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(hlForeTrans * 255 / 100), hlForeColor.R, hlForeColor.G, hlForeColor.B));
                         hexGr.FillPath(brush, hPath);
                         brush.Dispose();
                     }
                     else if (hlPatternMode == 2)
                     {
                         HatchStyle patternHatch = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[hlPatternNo]);
-                        HatchBrush brush = new HatchBrush(patternHatch, Color.FromArgb((int)(hlForeTrans * 2.55), hlForeColor.R, hlForeColor.G, hlForeColor.B),
-                            Color.FromArgb((int)(hlBackTrans * 2.55), hlBackColor.R, hlBackColor.G, hlBackColor.B));
+                        HatchBrush brush = new HatchBrush(patternHatch, Color.FromArgb((int)(hlForeTrans * 255 / 100), hlForeColor.R, hlForeColor.G, hlForeColor.B),
+                            Color.FromArgb((int)(hlBackTrans * 255 / 100), hlBackColor.R, hlBackColor.G, hlBackColor.B));
                         hexGr.FillPath(brush, hPath);
                         brush.Dispose();
                     }
@@ -366,16 +366,17 @@ namespace Eltenix.SimpleDraw
                     Pen hPen;
                     if (loPatternMode == 1)
                     {
-                        hPen = new Pen(Color.FromArgb((int)(loForeTrans * 2.55), loForeColor.R, loForeColor.G, loForeColor.B), loWidth);
+                        hPen = new Pen(Color.FromArgb((int)(loForeTrans * 255 / 100), loForeColor.R, loForeColor.G, loForeColor.B), loWidth);
                     }
                     else
                     {
                         HatchStyle patternHatch = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[loPatternNo]);
-                        // The pen takes its own internal copy of the brush, so disposing the pen
-                        // does not release this HatchBrush.
-                        HatchBrush brush = new HatchBrush(patternHatch, Color.FromArgb((int)(loForeTrans * 2.55), loForeColor.R, loForeColor.G, loForeColor.B),
-                            Color.FromArgb((int)(loBackTrans * 2.55), loBackColor.R, loBackColor.G, loBackColor.B));
+                        // The pen takes its own internal copy of the brush, so this HatchBrush is
+                        // released as soon as the pen is made.
+                        HatchBrush brush = new HatchBrush(patternHatch, Color.FromArgb((int)(loForeTrans * 255 / 100), loForeColor.R, loForeColor.G, loForeColor.B),
+                            Color.FromArgb((int)(loBackTrans * 255 / 100), loBackColor.R, loBackColor.G, loBackColor.B));
                         hPen = new Pen(brush, loWidth);
+                        brush.Dispose();
                     }
                     switch (dashStyle)
                     {
@@ -425,15 +426,15 @@ namespace Eltenix.SimpleDraw
                 {
                     if (hlPatternMode == 1)
                     {
-                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(hlForeTrans * 2.55), hlForeColor.R, hlForeColor.G, hlForeColor.B));
+                        SolidBrush brush = new SolidBrush(Color.FromArgb((int)(hlForeTrans * 255 / 100), hlForeColor.R, hlForeColor.G, hlForeColor.B));
                         hexGr.FillPath(brush, hPath);
                         brush.Dispose();
                     }
                     else if (hlPatternMode == 2)
                     {
                         HatchStyle patternHatch = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[hlPatternNo]);
-                        HatchBrush brush = new HatchBrush(patternHatch, Color.FromArgb((int)(hlForeTrans * 2.55), hlForeColor.R, hlForeColor.G, hlForeColor.B),
-                            Color.FromArgb((int)(hlBackTrans * 2.55), hlBackColor.R, hlBackColor.G, hlBackColor.B));
+                        HatchBrush brush = new HatchBrush(patternHatch, Color.FromArgb((int)(hlForeTrans * 255 / 100), hlForeColor.R, hlForeColor.G, hlForeColor.B),
+                            Color.FromArgb((int)(hlBackTrans * 255 / 100), hlBackColor.R, hlBackColor.G, hlBackColor.B));
                         hexGr.FillPath(brush, hPath);
                         brush.Dispose();
                     }
@@ -471,6 +472,7 @@ namespace Eltenix.SimpleDraw
                     hexaImg.Width, hexaImg.Height), 0, 0, hexaImg.Width, hexaImg.Height, GraphicsUnit.Pixel, imgAtr);
                 hexaImg.Dispose();
                 hexGr.Dispose();
+                imgAtr.Dispose();
 
             }
 

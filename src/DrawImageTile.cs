@@ -172,6 +172,7 @@ namespace Eltenix.SimpleDraw {
 				
 				gt.Dispose();
 				brush.Dispose();
+				tileBitmap.Dispose(); ia.Dispose();
 				
 				/// アンカーマーカー表示
 				if(AnchorMarkerDraw){

@@ -195,8 +195,8 @@ namespace Eltenix.SimpleDraw {
                 // and the 4x width margin leaves room for the stroke and caps; (100, 100) at width
                 // 5 gives 220x220.
                 Bitmap tmpBitmap = new Bitmap(
-                    (int)(Math.Abs(vectorX) * 2 + strokeWidth * 4),
-                    (int)(Math.Abs(vectorY) * 2 + strokeWidth * 4)
+                    Math.Max(1, (int)(Math.Abs(vectorX) * 2 + strokeWidth * 4)),
+                    Math.Max(1, (int)(Math.Abs(vectorY) * 2 + strokeWidth * 4))
                 );
                 // The temporary surface gets the same quality settings as the frame.
                 Graphics tmpGraphics = Graphics.FromImage(tmpBitmap);
@@ -218,7 +218,7 @@ namespace Eltenix.SimpleDraw {
                     // Opacity in percent is scaled to an alpha byte: 100 gives 255, 50 gives 127
                     // after truncation.
                     tmpPen = new Pen(
-                        Color.FromArgb((int)(foreTransparency * 2.55), foreColor.R, foreColor.G, foreColor.B),
+                        Color.FromArgb((int)(foreTransparency * 255 / 100), foreColor.R, foreColor.G, foreColor.B),
                         strokeWidth
                     );
                 } else {
@@ -226,10 +226,11 @@ namespace Eltenix.SimpleDraw {
                     HatchStyle tmpStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[patternNo]);
                     HatchBrush tmpBrush = new HatchBrush(
                         tmpStyle,
-                        Color.FromArgb((int)(foreTransparency * 2.55), foreColor.R, foreColor.G, foreColor.B),
-                        Color.FromArgb((int)(backTransparency * 2.55), backColor.R, backColor.G, backColor.B)
+                        Color.FromArgb((int)(foreTransparency * 255 / 100), foreColor.R, foreColor.G, foreColor.B),
+                        Color.FromArgb((int)(backTransparency * 255 / 100), backColor.R, backColor.G, backColor.B)
                     );
                     tmpPen = new Pen(tmpBrush, strokeWidth);
+                    tmpBrush.Dispose();
                 }
                 // A dash style outside 0 to 5 leaves the pen solid.
                 switch (dashStyle) {
@@ -318,6 +319,7 @@ namespace Eltenix.SimpleDraw {
                 );
                 tmpBitmap.Dispose();
                 tmpGraphics.Dispose();
+                ia.Dispose();
             }
 
             // The marker is independent of the line conditions above and is drawn only while the

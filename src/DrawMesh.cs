@@ -127,7 +127,7 @@ namespace Eltenix.SimpleDraw
                 Graphics GFX = Graphics.FromImage(image);
                 Pen pen = new Pen(
                     Color.FromArgb(
-                            (int)(blp * 2.55),
+                            (int)(blp * 255 / 100),
                             blc.R, blc.G, blc.B),
                         thick);
 
@@ -147,7 +147,7 @@ namespace Eltenix.SimpleDraw
                 {
                     //アイテムサイズ指定モード
 
-                    Bitmap itemMesh = new Bitmap((int)(spW), (int)(spH));
+                    Bitmap itemMesh = new Bitmap(Math.Max(1, (int)(spW)), Math.Max(1, (int)(spH)));
                     Graphics IG = Graphics.FromImage(itemMesh);
 
                     // The offset, also in pen-width units, centres the dash pattern on the tile's

@@ -223,7 +223,7 @@ namespace Eltenix.SimpleDraw
 			if ( bEnabled && fRadius != 0 && fScaleX != 0 && fScaleY != 0 && fOpacity != 0 )
 			{
 				//---描画準備---
-				Bitmap drawImage = new Bitmap((int)(fRadius * 2 + fLineThickness * 4), (int)(fRadius * 2 + fLineThickness * 4));
+				Bitmap drawImage = new Bitmap(Math.Max(1, (int)(fRadius * 2 + fLineThickness * 4)), Math.Max(1, (int)(fRadius * 2 + fLineThickness * 4)));
 				Graphics drawg = Graphics.FromImage(drawImage);
 				// The offscreen canvas gets the same quality settings as the target, so the
 				// polygon is rendered at the chosen quality before it is composited.
@@ -263,7 +263,7 @@ namespace Eltenix.SimpleDraw
 					if (nFillingMode == 1)
 					{
 						//単色
-						SolidBrush brush = new SolidBrush(Color.FromArgb((int)(fFillingT * 2.55), cFill.R, cFill.G, cFill.B));
+						SolidBrush brush = new SolidBrush(Color.FromArgb((int)(fFillingT * 255 / 100), cFill.R, cFill.G, cFill.B));
 						drawg.FillPolygon(brush, ps);
 						brush.Dispose();
 					}
@@ -273,8 +273,8 @@ namespace Eltenix.SimpleDraw
 						HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), this.patternNameList[nFillingPattern]);
 						HatchBrush brush = new HatchBrush(
 							hs,
-							Color.FromArgb((int)(fFillingT * 2.55), cFill.R, cFill.G, cFill.B),
-							Color.FromArgb((int)(fFillingBackT * 2.55), cFillBack.R, cFillBack.G, cFillBack.B)
+							Color.FromArgb((int)(fFillingT * 255 / 100), cFill.R, cFill.G, cFill.B),
+							Color.FromArgb((int)(fFillingBackT * 255 / 100), cFillBack.R, cFillBack.G, cFillBack.B)
 						);
 						drawg.FillPolygon(brush, ps);
 						brush.Dispose();
@@ -285,16 +285,17 @@ namespace Eltenix.SimpleDraw
 				{
 					Pen p;
 					if (nLineMode == 1)
-						p = new Pen(Color.FromArgb((int)(fLineForeT * 2.55), cLineFore.R, cLineFore.G, cLineFore.B), fLineThickness);
+						p = new Pen(Color.FromArgb((int)(fLineForeT * 255 / 100), cLineFore.R, cLineFore.G, cLineFore.B), fLineThickness);
 					else
 					{
 						HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), this.patternNameList[nLinePattern]);
 						HatchBrush brush = new HatchBrush(
 							hs,
-							Color.FromArgb((int)(fLineForeT * 2.55), cLineFore.R, cLineFore.G, cLineFore.B),
-							Color.FromArgb((int)(fLineBackT * 2.55), cLineBack.R, cLineBack.G, cLineBack.B)
+							Color.FromArgb((int)(fLineForeT * 255 / 100), cLineFore.R, cLineFore.G, cLineFore.B),
+							Color.FromArgb((int)(fLineBackT * 255 / 100), cLineBack.R, cLineBack.G, cLineBack.B)
 						);
 						p = new Pen(brush, fLineThickness);					
+						brush.Dispose();
 					}
 
 					//線の描き方
@@ -343,7 +344,7 @@ namespace Eltenix.SimpleDraw
 					if (nFillingMode == 1)
 					{
 						//単色
-						SolidBrush brush = new SolidBrush(Color.FromArgb((int)(fFillingT * 2.55), cFill.R, cFill.G, cFill.B));
+						SolidBrush brush = new SolidBrush(Color.FromArgb((int)(fFillingT * 255 / 100), cFill.R, cFill.G, cFill.B));
 						drawg.FillPolygon(brush, ps);
 						brush.Dispose();
 					}
@@ -353,8 +354,8 @@ namespace Eltenix.SimpleDraw
 						HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), this.patternNameList[nFillingPattern]);
 						HatchBrush brush = new HatchBrush(
 							hs,
-							Color.FromArgb((int)(fFillingT * 2.55), cFill.R, cFill.G, cFill.B),
-							Color.FromArgb((int)(fFillingBackT * 2.55), cFillBack.R, cFillBack.G, cFillBack.B)
+							Color.FromArgb((int)(fFillingT * 255 / 100), cFill.R, cFill.G, cFill.B),
+							Color.FromArgb((int)(fFillingBackT * 255 / 100), cFillBack.R, cFillBack.G, cFillBack.B)
 						);
 						drawg.FillPolygon(brush, ps);
 						brush.Dispose();
@@ -382,6 +383,7 @@ namespace Eltenix.SimpleDraw
 				g.DrawImage(drawImage, new Rectangle((int)(fPositionX - drawImage.Width / 2), (int)(fPositionY - drawImage.Height / 2), drawImage.Width, drawImage.Height), 0, 0, drawImage.Width, drawImage.Height, GraphicsUnit.Pixel, attr);
 				drawImage.Dispose();
 				drawg.Dispose();
+				attr.Dispose();
 			}
 			#endregion
 

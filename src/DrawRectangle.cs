@@ -201,7 +201,7 @@ namespace Eltenix.SimpleDraw {
 				// The work bitmap is padded by one line width on every side so the stroke has
 				// room. For example, 100x100 with width 5 gives 110x110. The cast truncates
 				// fractional sizes.
-				Bitmap DrawBitmap = new Bitmap((int)(Width + LineWidth * 2), (int)(Height + LineWidth * 2));
+				Bitmap DrawBitmap = new Bitmap(Math.Max(1, (int)(Width + LineWidth * 2)), Math.Max(1, (int)(Height + LineWidth * 2)));
 
 				// The work bitmap gets the same quality settings, so the fill and stroke are
 				// antialiased before compositing.
@@ -225,7 +225,7 @@ namespace Eltenix.SimpleDraw {
 					{
 						// Transparency runs 0–100 and is turned into an alpha of roughly 0–255.
 						// For example, 50 gives 127.
-						SolidBrush backBrush = new SolidBrush(System.Drawing.Color.FromArgb((int)(ForeTransparency * 2.55), ForeColor.R, ForeColor.G, ForeColor.B));
+						SolidBrush backBrush = new SolidBrush(System.Drawing.Color.FromArgb((int)(ForeTransparency * 255 / 100), ForeColor.R, ForeColor.G, ForeColor.B));
 						dG.FillRectangle(backBrush, LineWidth, LineWidth, Width - 1, Height - 1);
 						backBrush.Dispose();
 					}
@@ -234,7 +234,7 @@ namespace Eltenix.SimpleDraw {
 						//パターン指定時
 						HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[PatternNo]);
 						// PatternNo is a position in the HatchStyle name list, not the enum value.
-						HatchBrush backHatchBrush = new HatchBrush(hs, System.Drawing.Color.FromArgb((int)(ForeTransparency * 2.55), ForeColor.R, ForeColor.G, ForeColor.B), System.Drawing.Color.FromArgb((int)(BackTransparency * 2.55), BackColor.R, BackColor.G, BackColor.B));
+						HatchBrush backHatchBrush = new HatchBrush(hs, System.Drawing.Color.FromArgb((int)(ForeTransparency * 255 / 100), ForeColor.R, ForeColor.G, ForeColor.B), System.Drawing.Color.FromArgb((int)(BackTransparency * 255 / 100), BackColor.R, BackColor.G, BackColor.B));
 						dG.FillRectangle(backHatchBrush, LineWidth, LineWidth, Width - 1, Height - 1);
 						backHatchBrush.Dispose();
 					}
@@ -251,14 +251,15 @@ namespace Eltenix.SimpleDraw {
 					// pattern.
 					if (LineFillMode == 1)
 					{
-						pen = new Pen(System.Drawing.Color.FromArgb((int)(LineForeTransparency * 2.55), LineForeColor.R, LineForeColor.G, LineForeColor.B), LineWidth);
+						pen = new Pen(System.Drawing.Color.FromArgb((int)(LineForeTransparency * 255 / 100), LineForeColor.R, LineForeColor.G, LineForeColor.B), LineWidth);
 					}
 					else
 					{
 						//パターン指定時
 						HatchStyle line_hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[LinePatternNo]);
-						HatchBrush line_backHatchBrush = new HatchBrush(line_hs, System.Drawing.Color.FromArgb((int)(LineForeTransparency * 2.55), LineForeColor.R, LineForeColor.G, LineForeColor.B), System.Drawing.Color.FromArgb((int)(LineBackTransparency * 2.55), LineBackColor.R, LineBackColor.G, LineBackColor.B));
+						HatchBrush line_backHatchBrush = new HatchBrush(line_hs, System.Drawing.Color.FromArgb((int)(LineForeTransparency * 255 / 100), LineForeColor.R, LineForeColor.G, LineForeColor.B), System.Drawing.Color.FromArgb((int)(LineBackTransparency * 255 / 100), LineBackColor.R, LineBackColor.G, LineBackColor.B));
 						pen = new Pen(line_backHatchBrush, LineWidth);
+						line_backHatchBrush.Dispose();
 					}
 
 					// Values outside 0–5 leave the pen's default solid style.
@@ -308,7 +309,7 @@ namespace Eltenix.SimpleDraw {
 					//図形の塗りつぶし当たり判定
 					if (FillMode == 1)
 					{
-						SolidBrush backBrush = new SolidBrush(System.Drawing.Color.FromArgb((int)(ForeTransparency * 2.55), ForeColor.R, ForeColor.G, ForeColor.B));
+						SolidBrush backBrush = new SolidBrush(System.Drawing.Color.FromArgb((int)(ForeTransparency * 255 / 100), ForeColor.R, ForeColor.G, ForeColor.B));
 						dG.FillRectangle(backBrush, LineWidth, LineWidth, Width - 1, Height - 1);
 						backBrush.Dispose();
 					}
@@ -316,7 +317,7 @@ namespace Eltenix.SimpleDraw {
 					{
 						//パターン指定時
 						HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[PatternNo]);
-						HatchBrush backHatchBrush = new HatchBrush(hs, System.Drawing.Color.FromArgb((int)(ForeTransparency * 2.55), ForeColor.R, ForeColor.G, ForeColor.B), System.Drawing.Color.FromArgb((int)(BackTransparency * 2.55), BackColor.R, BackColor.G, BackColor.B));
+						HatchBrush backHatchBrush = new HatchBrush(hs, System.Drawing.Color.FromArgb((int)(ForeTransparency * 255 / 100), ForeColor.R, ForeColor.G, ForeColor.B), System.Drawing.Color.FromArgb((int)(BackTransparency * 255 / 100), BackColor.R, BackColor.G, BackColor.B));
 						dG.FillRectangle(backHatchBrush, LineWidth, LineWidth, Width - 1, Height - 1);
 						backHatchBrush.Dispose();
 					}
@@ -367,6 +368,7 @@ namespace Eltenix.SimpleDraw {
 				// change every frame.
 				DrawBitmap.Dispose();
 				dG.Dispose();
+				att.Dispose();
 			}
 
 			if (Enable)

@@ -181,7 +181,7 @@ namespace Eltenix.SimpleDraw
 				// The work bitmap is 2r + 4·lth pixels square, so the star plus any outer or
 				// centred stroke fits with margin. With r=50 and lth=5 it is 120×120 and the
 				// star's centre sits at (60, 60).
-				Bitmap pic = new Bitmap((int)(r * 2 + lth * 4), (int)(r * 2 + lth * 4));
+				Bitmap pic = new Bitmap(Math.Max(1, (int)(r * 2 + lth * 4)), Math.Max(1, (int)(r * 2 + lth * 4)));
 				Graphics tGp = Graphics.FromImage(pic);
 				// The offscreen Graphics gets the same quality settings, because the star is
 				// rasterised here before it is composited.
@@ -207,16 +207,16 @@ namespace Eltenix.SimpleDraw
 				{
 					if (psMode == (int)ColorPatternMode.色)
 					{
-						// Transparency runs 0–100 and is mapped to alpha 0–255. 100 × 2.55 gives
+						// Transparency runs 0–100 and is mapped to alpha 0–255. 100 × 255 / 100 gives
 						// 255.
-						var shapeBrush = new SolidBrush(Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B));
+						var shapeBrush = new SolidBrush(Color.FromArgb((int)(psFoTp * 255 / 100), psFore.R, psFore.G, psFore.B));
 						tGp.FillPolygon(shapeBrush, cnr, fm);
 						shapeBrush.Dispose();
 					}
 					else if (psMode == (int)ColorPatternMode.パターン)
 					{
 						HatchStyle psStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[psPtNo]);
-						var shapeBrush = new HatchBrush(psStyle, Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B), Color.FromArgb((int)(psBaTp * 2.55), psBack.R, psBack.G, psBack.B));
+						var shapeBrush = new HatchBrush(psStyle, Color.FromArgb((int)(psFoTp * 255 / 100), psFore.R, psFore.G, psFore.B), Color.FromArgb((int)(psBaTp * 255 / 100), psBack.R, psBack.G, psBack.B));
 						tGp.FillPolygon(shapeBrush, cnr, fm);
 						shapeBrush.Dispose();
 					}
@@ -227,12 +227,13 @@ namespace Eltenix.SimpleDraw
 				{
 					Pen lineBrush;
 					if (ltMode == (int)ColorPatternMode.色)
-						lineBrush = new Pen(Color.FromArgb((int)(ltFoTp * 2.55), ltFore.R, ltFore.G, ltFore.B), lth);
+						lineBrush = new Pen(Color.FromArgb((int)(ltFoTp * 255 / 100), ltFore.R, ltFore.G, ltFore.B), lth);
 					else
 					{
 						HatchStyle ltStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[ltPtNo]);
-						var ltHatchBrush = new HatchBrush(ltStyle, Color.FromArgb((int)(ltFoTp * 2.55), ltFore.R, ltFore.G, ltFore.B), Color.FromArgb((int)(ltBaTp * 2.55), ltBack.R, ltBack.G, ltBack.B));
+						var ltHatchBrush = new HatchBrush(ltStyle, Color.FromArgb((int)(ltFoTp * 255 / 100), ltFore.R, ltFore.G, ltFore.B), Color.FromArgb((int)(ltBaTp * 255 / 100), ltBack.R, ltBack.G, ltBack.B));
 						lineBrush = new Pen(ltHatchBrush, lth);
+						ltHatchBrush.Dispose();
 					}
 					switch (dashStyle)
 					{
@@ -272,14 +273,14 @@ namespace Eltenix.SimpleDraw
 				{
 					if (psMode == (int)ColorPatternMode.色)
 					{
-						var shapeBrush = new SolidBrush(Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B));
+						var shapeBrush = new SolidBrush(Color.FromArgb((int)(psFoTp * 255 / 100), psFore.R, psFore.G, psFore.B));
 						tGp.FillPolygon(shapeBrush, cnr, fm);
 						shapeBrush.Dispose();
 					}
 					else if (psMode == (int)ColorPatternMode.パターン)
 					{
 						HatchStyle psStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[psPtNo]);
-						var shapeBrush = new HatchBrush(psStyle, Color.FromArgb((int)(psFoTp * 2.55), psFore.R, psFore.G, psFore.B), Color.FromArgb((int)(psBaTp * 2.55), psBack.R, psBack.G, psBack.B));
+						var shapeBrush = new HatchBrush(psStyle, Color.FromArgb((int)(psFoTp * 255 / 100), psFore.R, psFore.G, psFore.B), Color.FromArgb((int)(psBaTp * 255 / 100), psBack.R, psBack.G, psBack.B));
 						tGp.FillPolygon(shapeBrush, cnr, fm);
 						shapeBrush.Dispose();
 					}
@@ -310,6 +311,7 @@ namespace Eltenix.SimpleDraw
 				gp.DrawImage(pic, new Rectangle((int)(x - pic.Width / 2), (int)(y - pic.Height / 2), pic.Width, pic.Height), 0, 0, pic.Width, pic.Height, GraphicsUnit.Pixel, atts);
 				pic.Dispose();
 				tGp.Dispose();
+				atts.Dispose();
 			}
 
 

@@ -88,6 +88,30 @@ namespace Tests
         }
 
         [Fact]
+        public void ArcEvenDashCountsWholeTurns()
+        {
+            Bitmap result = Draw("DrawArc", "サイズ=60,60", "描画角度=360", "円弧のみ=true", "線の太さ=4", "線の形/線の形=5", "線の形/均等破線数=4", "線の形/線の比率=1", "線の形/空白の比率=1");
+            bool[] drawn = Enumerable.Range(0, 360).Select(degree => result.GetPixel(50 + (int)Math.Round(30 * Math.Cos(degree * Math.PI / 180)), 50 + (int)Math.Round(30 * Math.Sin(degree * Math.PI / 180))).A > 128).ToArray();
+            Assert.Equal(4, Enumerable.Range(0, drawn.Length).Count(i => drawn[i] && !drawn[(i + drawn.Length - 1) % drawn.Length]));
+        }
+
+        // Sizes that truncate to a zero-pixel work bitmap.
+        [Theory]
+        [InlineData("DrawArc", "サイズ=0.5,0.5 線の太さ=0")]
+        [InlineData("DrawColorTile", "タイルサイズ=0,48")]
+        [InlineData("DrawEllipse", "サイズ=0.5,0.5 線の太さ=0")]
+        [InlineData("DrawHexagram", "半径=0.2 線の太さ=0")]
+        [InlineData("DrawLine", "ベクトル=0.1,0.1 太さ=0.1")]
+        [InlineData("DrawMesh", "メッシュ間隔=0,0")]
+        [InlineData("DrawPolygon", "半径=0.2 線の太さ=0")]
+        [InlineData("DrawRectangle", "サイズ=0.5,0.5 線の太さ=0")]
+        [InlineData("DrawPentagram", "半径=0.3 線の太さ=0")]
+        public void SizesUnderOnePixelStillRenderTheFrame(string effect, string settings)
+        {
+            AssertUntouched(Draw(effect, settings.Split(' ')).GetPixel(0, 0));
+        }
+
+        [Fact]
         public void InvalidQualityKeepsTheGraphicsDefault()
         {
             string[] invalid = new[] { ("補間方法", typeof(InterpolationMode)), ("スムージング", typeof(SmoothingMode)), ("PixelOffset", typeof(PixelOffsetMode)), ("品質", typeof(CompositingQuality)) }
