@@ -286,8 +286,9 @@ namespace Eltenix.SimpleDraw
                                     // The arc length covered by the sweep is split into avDashNum
                                     // repeats of (avDashLine + avDashSp) units. Lsp is the length
                                     // of one unit, so dashes come out evenly spaced along the
-                                    // curve. The sweep counts whole turns as the drawing does.
-                                    Lsp = c * ((rotateSW * 360 + angleSW) / 360) / avDashNum / (avDashLine + avDashSp);
+                                    // curve. The sweep counts whole turns as the drawing does, in
+                                    // either direction.
+                                    Lsp = c * (Math.Abs(rotateSW * 360 + angleSW) / 360) / avDashNum / (avDashLine + avDashSp);
                                 }
                                 else
                                 {
@@ -295,7 +296,7 @@ namespace Eltenix.SimpleDraw
                                     // A pie outline also includes the two radii; their sum is
                                     // approximated as the mean of width and height. Zero avDashNum
                                     // or zero avDashLine + avDashSp divides by zero here.
-                                    Lsp = ((sizeW + sizeH) / 2 + c * ((rotateSW * 360 + angleSW) / 360)) / avDashNum / (avDashLine + avDashSp);
+                                    Lsp = ((sizeW + sizeH) / 2 + c * (Math.Abs(rotateSW * 360 + angleSW) / 360)) / avDashNum / (avDashLine + avDashSp);
                                 }
                                 // GDI+ dash lengths are multiples of the pen width, so the pixel
                                 // lengths are divided by sLineW. For example, Lsp = 10, line 3 and

@@ -87,10 +87,12 @@ namespace Tests
             Assert.Equal(4, Enumerable.Range(0, drawn.Length).Count(i => drawn[i] && !drawn[(i + drawn.Length - 1) % drawn.Length]));
         }
 
-        [Fact]
-        public void ArcEvenDashCountsWholeTurns()
+        [Theory]
+        [InlineData("360")]
+        [InlineData("-360")]
+        public void ArcEvenDashCountsWholeTurnsEitherWay(string sweep)
         {
-            Bitmap result = Draw("DrawArc", "サイズ=60,60", "描画角度=360", "円弧のみ=true", "線の太さ=4", "線の形/線の形=5", "線の形/均等破線数=4", "線の形/線の比率=1", "線の形/空白の比率=1");
+            Bitmap result = Draw("DrawArc", "サイズ=60,60", "描画角度=" + sweep, "円弧のみ=true", "線の太さ=4", "線の形/線の形=5", "線の形/均等破線数=4", "線の形/線の比率=1", "線の形/空白の比率=1");
             bool[] drawn = Enumerable.Range(0, 360).Select(degree => result.GetPixel(50 + (int)Math.Round(30 * Math.Cos(degree * Math.PI / 180)), 50 + (int)Math.Round(30 * Math.Sin(degree * Math.PI / 180))).A > 128).ToArray();
             Assert.Equal(4, Enumerable.Range(0, drawn.Length).Count(i => drawn[i] && !drawn[(i + drawn.Length - 1) % drawn.Length]));
         }
