@@ -11,28 +11,18 @@ using System.Windows.Forms;
 
 namespace Eltenix.SimpleDraw
 {
-  public class LineMiterOptionEditControl :
-  ExtendableEditControl, IPropertyEditControl, IExtendEvent, IScalingTimeline, ISynchronizeKeyFrame
+  public class LineMiterOptionEditControl : ExtendableEditControl, IPropertyEditControl, IExtendEvent, IScalingTimeline, ISynchronizeKeyFrame
   {
-    private IContainer components = (IContainer) null;
-    private
-  nicoAE.Plugin.Controls.SelectableEditControl dashStyle;
-    private
-  nicoAE.Plugin.Controls.SelectableEditControl dashCap;
-    private
-  nicoAE.Plugin.Controls.SingleEditControl dashOffset;
-    private
-  nicoAE.Plugin.Controls.Int32EditControl avgDashNum;
-    private
-  nicoAE.Plugin.Controls.Int32EditControl avgDashLine;
-    private
-  nicoAE.Plugin.Controls.Int32EditControl avgDashSpace;
-    private
-  nicoAE.Plugin.Controls.SelectableEditControl lineJoin;
-    private
-  nicoAE.Plugin.Controls.SingleEditControl miterLimit;
-    private
-  nicoAE.Plugin.Controls.SelectableEditControl penAlignmentMode;
+    private IContainer components = null;
+    private SelectableEditControl dashStyle;
+    private SelectableEditControl dashCap;
+    private SingleEditControl dashOffset;
+    private Int32EditControl avgDashNum;
+    private Int32EditControl avgDashLine;
+    private Int32EditControl avgDashSpace;
+    private SelectableEditControl lineJoin;
+    private SingleEditControl miterLimit;
+    private SelectableEditControl penAlignmentMode;
 
     protected override void Dispose(bool disposing)
     {
@@ -43,7 +33,7 @@ namespace Eltenix.SimpleDraw
 
     private void InitializeComponent()
     {
-      this.components = (IContainer)new Container();
+      this.components = new Container();
       this.AutoScaleMode = AutoScaleMode.Font;
     }
 
@@ -63,18 +53,17 @@ namespace Eltenix.SimpleDraw
       this.avgDashLine = new Int32EditControl("線の比率");
       this.avgDashSpace = new Int32EditControl("空白の比率");
       this.lineJoin = new SelectableEditControl("角の丸め");
-      this.miterLimit = new SingleEditControl(
-        "マイター長");
+      this.miterLimit = new SingleEditControl("マイター長");
       this.penAlignmentMode = new SelectableEditControl("ペン配置");
-      this.AddControl((IPropertyEditControl) this.dashStyle);
-      this.AddControl((IPropertyEditControl) this.dashCap);
-      this.AddControl((IPropertyEditControl) this.dashOffset);
-      this.AddControl((IPropertyEditControl) this.avgDashNum);
-      this.AddControl((IPropertyEditControl) this.avgDashLine);
-      this.AddControl((IPropertyEditControl) this.avgDashSpace);
-      this.AddControl((IPropertyEditControl) this.lineJoin);
-      this.AddControl((IPropertyEditControl) this.miterLimit);
-      this.AddControl((IPropertyEditControl) this.penAlignmentMode);
+      this.AddControl(this.dashStyle);
+      this.AddControl(this.dashCap);
+      this.AddControl(this.dashOffset);
+      this.AddControl(this.avgDashNum);
+      this.AddControl(this.avgDashLine);
+      this.AddControl(this.avgDashSpace);
+      this.AddControl(this.lineJoin);
+      this.AddControl(this.miterLimit);
+      this.AddControl(this.penAlignmentMode);
     }
 
     /// <summary>
@@ -102,32 +91,19 @@ namespace Eltenix.SimpleDraw
     /// </summary>
     public KeyFrame[] GetKeyFrames()
     {
-      KeyFrameContainer keyFrameContainer = new KeyFrameContainer(this
-  .n);
-      keyFrameContainer.AddKeyFrames(this.dashStyle.PropertyName,
-  ((PropertyEditSkeleton) this.dashStyle).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.dashCap.PropertyName,
-  ((PropertyEditSkeleton) this.dashCap).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.dashOffset.PropertyName,
-  ((PropertyEditSkeleton) this.dashOffset).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.avgDashNum.PropertyName,
-  ((PropertyEditSkeleton) this.avgDashNum).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.avgDashLine.PropertyName,
-  ((PropertyEditSkeleton) this.avgDashLine).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.avgDashSpace.PropertyName,
-  ((PropertyEditSkeleton) this.avgDashSpace).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.lineJoin.PropertyName,
-  ((PropertyEditSkeleton) this.lineJoin).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.miterLimit.PropertyName,
-  ((PropertyEditSkeleton) this.miterLimit).GetKeyFrames());
-      keyFrameContainer.AddKeyFrames(this.penAlignmentMode
-  .PropertyName, ((PropertyEditSkeleton) this.penAlignmentMode).GetKeyFrames());
+      KeyFrameContainer keyFrameContainer = new KeyFrameContainer(this.n);
+      keyFrameContainer.AddKeyFrames(this.dashStyle.PropertyName, this.dashStyle.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.dashCap.PropertyName, this.dashCap.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.dashOffset.PropertyName, this.dashOffset.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.avgDashNum.PropertyName, this.avgDashNum.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.avgDashLine.PropertyName, this.avgDashLine.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.avgDashSpace.PropertyName, this.avgDashSpace.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.lineJoin.PropertyName, this.lineJoin.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.miterLimit.PropertyName, this.miterLimit.GetKeyFrames());
+      keyFrameContainer.AddKeyFrames(this.penAlignmentMode.PropertyName, this.penAlignmentMode.GetKeyFrames());
       KeyFrame keyFrame = new KeyFrame();
-      keyFrame.Property = ((IEffectProperty) keyFrameContainer);
-      return new KeyFrame[1]
-      {
-        keyFrame
-      };
+      keyFrame.Property = keyFrameContainer;
+      return new KeyFrame[] { keyFrame };
     }
 
     /// <summary>
@@ -138,65 +114,15 @@ namespace Eltenix.SimpleDraw
     public IEffectProperty GetProperty(int index)
     {
       LineOption lineOption = new LineOption();
-
-      // DashStyle  (line type)
-      {
-        var prop = this.dashStyle.GetProperty(index);                   // IEffectProperty
-        var sel = (nicoAE.Plugin.Property.SelectableProperty)prop;      // cast
-        lineOption.DashStyle = sel.TypeSafeValue;
-      }
-
-      // DashCap
-      {
-        var prop = this.dashCap.GetProperty(index);
-        var sel = (nicoAE.Plugin.Property.SelectableProperty)prop;
-        lineOption.DashCap = sel.TypeSafeValue;
-      }
-
-      // DashOffset
-      {
-        var prop = this.dashOffset.GetProperty(index);
-        var sel = (SingleProperty)prop;
-        lineOption.DashOffset = sel.TypeSafeValue;
-      }
-
-      // Equal-dash settings
-      {
-        var prop = this.avgDashNum.GetProperty(index);
-        var sel = (Int32Property)prop;
-        lineOption.AvgDashNum = sel.TypeSafeValue;
-      }
-      {
-        var prop = this.avgDashLine.GetProperty(index);
-        var sel = (Int32Property)prop;
-        lineOption.AvgDashLine = sel.TypeSafeValue;
-      }
-      {
-        var prop = this.avgDashSpace.GetProperty(index);
-        var sel = (Int32Property)prop;
-        lineOption.AvgDashSpace = sel.TypeSafeValue;
-      }
-
-      // LineJoin
-      {
-        var prop = this.lineJoin.GetProperty(index);
-        var sel = (nicoAE.Plugin.Property.SelectableProperty)prop;
-        lineOption.LineJoin = sel.TypeSafeValue;
-      }
-
-      // MiterLimit
-      {
-        var prop = this.miterLimit.GetProperty(index);
-        var sel = (SingleProperty)prop;
-        lineOption.MiterLimit = sel.TypeSafeValue;
-      }
-
-      // PenAlignment
-      {
-        var prop = this.penAlignmentMode.GetProperty(index);
-        var sel = (nicoAE.Plugin.Property.SelectableProperty)prop;
-        lineOption.PenAlignmentMode = sel.TypeSafeValue;
-      }
+      lineOption.DashStyle = ((SelectableProperty)this.dashStyle.GetProperty(index)).TypeSafeValue;
+      lineOption.DashCap = ((SelectableProperty)this.dashCap.GetProperty(index)).TypeSafeValue;
+      lineOption.DashOffset = ((SingleProperty)this.dashOffset.GetProperty(index)).TypeSafeValue;
+      lineOption.AvgDashNum = ((Int32Property)this.avgDashNum.GetProperty(index)).TypeSafeValue;
+      lineOption.AvgDashLine = ((Int32Property)this.avgDashLine.GetProperty(index)).TypeSafeValue;
+      lineOption.AvgDashSpace = ((Int32Property)this.avgDashSpace.GetProperty(index)).TypeSafeValue;
+      lineOption.LineJoin = ((SelectableProperty)this.lineJoin.GetProperty(index)).TypeSafeValue;
+      lineOption.MiterLimit = ((SingleProperty)this.miterLimit.GetProperty(index)).TypeSafeValue;
+      lineOption.PenAlignmentMode = ((SelectableProperty)this.penAlignmentMode.GetProperty(index)).TypeSafeValue;
 
       // The result carries this panel's own name, n, so it matches the name used for the keyframe
       // container.
@@ -208,7 +134,7 @@ namespace Eltenix.SimpleDraw
       LineOptionProperty lineOptionProperty = (LineOptionProperty) property;
       // Six choices. The first five names follow the order of System.Drawing.Drawing2D.DashStyle,
       // and the sixth takes the slot that enum gives to Custom.
-      this.dashStyle.SetDefaultProperty((IEffectProperty) new SelectableProperty(this.dashStyle.PropertyName, new string[6]
+      this.dashStyle.SetDefaultProperty(new SelectableProperty(this.dashStyle.PropertyName, new string[6]
       {
         "Solid",
         "Dash",
@@ -218,19 +144,19 @@ namespace Eltenix.SimpleDraw
         "均等破線"
       }, lineOptionProperty.DashStyle));
       // The choices come from Enum.GetNames, so their order is the enum's declaration order.
-      this.dashCap.SetDefaultProperty((IEffectProperty) new SelectableProperty(this.dashCap.PropertyName, Enum.GetNames(typeof (DashCap)), lineOptionProperty.DashCap));
+      this.dashCap.SetDefaultProperty(new SelectableProperty(this.dashCap.PropertyName, Enum.GetNames(typeof (DashCap)), lineOptionProperty.DashCap));
       // The arguments go value, then maximum, then minimum. Passing float.MaxValue and
       // float.MinValue leaves the offset effectively unbounded in both directions.
-      this.dashOffset.SetDefaultProperty((IEffectProperty) new SingleProperty(this.dashOffset.PropertyName, lineOptionProperty.DashOffset, float.MaxValue, float.MinValue));
+      this.dashOffset.SetDefaultProperty(new SingleProperty(this.dashOffset.PropertyName, lineOptionProperty.DashOffset, float.MaxValue, float.MinValue));
       // Dash count and both ratios are limited to 1..5000, so none of them can be set to zero. For
       // example, line 3 and space 1 give dashes three times as long as the gaps.
-      this.avgDashNum.SetDefaultProperty((IEffectProperty) new Int32Property(this.avgDashNum.PropertyName, lineOptionProperty.AvgDashNum, 5000, 1));
-      this.avgDashLine.SetDefaultProperty((IEffectProperty) new Int32Property(this.avgDashLine.PropertyName, lineOptionProperty.AvgDashLine, 5000, 1));
-      this.avgDashSpace.SetDefaultProperty((IEffectProperty) new Int32Property(this.avgDashSpace.PropertyName, lineOptionProperty.AvgDashSpace, 5000, 1));
-      this.lineJoin.SetDefaultProperty((IEffectProperty) new SelectableProperty(this.lineJoin.PropertyName, Enum.GetNames(typeof (LineJoin)), lineOptionProperty.LineJoin));
+      this.avgDashNum.SetDefaultProperty(new Int32Property(this.avgDashNum.PropertyName, lineOptionProperty.AvgDashNum, 5000, 1));
+      this.avgDashLine.SetDefaultProperty(new Int32Property(this.avgDashLine.PropertyName, lineOptionProperty.AvgDashLine, 5000, 1));
+      this.avgDashSpace.SetDefaultProperty(new Int32Property(this.avgDashSpace.PropertyName, lineOptionProperty.AvgDashSpace, 5000, 1));
+      this.lineJoin.SetDefaultProperty(new SelectableProperty(this.lineJoin.PropertyName, Enum.GetNames(typeof (LineJoin)), lineOptionProperty.LineJoin));
       // The miter limit is limited to 0..20.
-      this.miterLimit.SetDefaultProperty((IEffectProperty) new SingleProperty(this.miterLimit.PropertyName, lineOptionProperty.MiterLimit, 20f, 0.0f));
-      this.penAlignmentMode.SetDefaultProperty((IEffectProperty) new SelectableProperty(this.penAlignmentMode.PropertyName, Enum.GetNames(typeof (PenAlignment)), lineOptionProperty.PenAlignmentMode));
+      this.miterLimit.SetDefaultProperty(new SingleProperty(this.miterLimit.PropertyName, lineOptionProperty.MiterLimit, 20f, 0.0f));
+      this.penAlignmentMode.SetDefaultProperty(new SelectableProperty(this.penAlignmentMode.PropertyName, Enum.GetNames(typeof (PenAlignment)), lineOptionProperty.PenAlignmentMode));
     }
 
     public void SetKeyFrames(KeyFrame[] frames)
@@ -244,25 +170,23 @@ namespace Eltenix.SimpleDraw
       // Each key is optional. A setting missing from the container keeps its current keyframes
       // rather than being cleared.
       if (keyFrameContainer.ContainsKey(this.dashStyle.PropertyName))
-        ((PropertyEditSkeleton) this.dashStyle).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.dashStyle.PropertyName));
+        this.dashStyle.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.dashStyle.PropertyName));
       if (keyFrameContainer.ContainsKey(this.dashCap.PropertyName))
-        ((PropertyEditSkeleton) this.dashCap).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.dashCap.PropertyName));
+        this.dashCap.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.dashCap.PropertyName));
       if (keyFrameContainer.ContainsKey(this.dashOffset.PropertyName))
-        ((PropertyEditSkeleton) this.dashOffset).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.dashOffset.PropertyName));
+        this.dashOffset.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.dashOffset.PropertyName));
       if (keyFrameContainer.ContainsKey(this.avgDashNum.PropertyName))
-        ((PropertyEditSkeleton) this.avgDashNum).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.avgDashNum.PropertyName));
+        this.avgDashNum.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.avgDashNum.PropertyName));
       if (keyFrameContainer.ContainsKey(this.avgDashLine.PropertyName))
-        ((PropertyEditSkeleton) this.avgDashLine).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.avgDashLine.PropertyName));
+        this.avgDashLine.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.avgDashLine.PropertyName));
       if (keyFrameContainer.ContainsKey(this.avgDashSpace.PropertyName))
-        ((PropertyEditSkeleton) this.avgDashSpace).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.avgDashSpace.PropertyName));
+        this.avgDashSpace.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.avgDashSpace.PropertyName));
       if (keyFrameContainer.ContainsKey(this.lineJoin.PropertyName))
-        ((PropertyEditSkeleton) this.lineJoin).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.lineJoin.PropertyName));
+        this.lineJoin.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.lineJoin.PropertyName));
       if (keyFrameContainer.ContainsKey(this.miterLimit.PropertyName))
-        ((PropertyEditSkeleton) this.miterLimit).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.miterLimit.PropertyName));
-      // This guard works the same way as the ones above, written as an early return.
-      if (!keyFrameContainer.ContainsKey(this.penAlignmentMode.PropertyName))
-        return;
-      ((PropertyEditSkeleton) this.penAlignmentMode).SetKeyFrames(keyFrameContainer.GetKeyFrames(this.penAlignmentMode.PropertyName));
+        this.miterLimit.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.miterLimit.PropertyName));
+      if (keyFrameContainer.ContainsKey(this.penAlignmentMode.PropertyName))
+        this.penAlignmentMode.SetKeyFrames(keyFrameContainer.GetKeyFrames(this.penAlignmentMode.PropertyName));
     }
   }
 }
