@@ -118,7 +118,7 @@ namespace Eltenix.SimpleDraw
             kfc.AddKeyFrames(backTransparency.PropertyName, backTransparency.GetKeyFrames());
 
 
-            nicoAE.Plugin.Utils.KeyFrame kf = new KeyFrame();
+            KeyFrame kf = new KeyFrame();
             kf.Property = kfc;
 
             return new KeyFrame[] { kf };

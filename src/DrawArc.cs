@@ -356,7 +356,7 @@ namespace Eltenix.SimpleDraw
                 matrx.Matrix22 = 1;
                 // Only alpha is scaled; colour channels pass through unchanged. Opacity 50 halves
                 // every pixel's alpha.
-                matrx.Matrix33 = (float)opacity / 100;
+                matrx.Matrix33 = opacity / 100;
                 matrx.Matrix44 = 1;
                 ImageAttributes imgaAttr = new ImageAttributes();
                 imgaAttr.SetColorMatrix(matrx);

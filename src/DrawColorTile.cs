@@ -229,7 +229,7 @@ namespace Eltenix.SimpleDraw
 
                 // The selectable index is mapped back through the name list from Initialize;
                 // Enum.Parse on the name gives the matching WrapMode.
-                WrapMode wm = (WrapMode)Enum.Parse(typeof(WrapMode), (string)wrapModeNameList[wrapMode]);
+                WrapMode wm = (WrapMode)Enum.Parse(typeof(WrapMode), wrapModeNameList[wrapMode]);
 
                 TextureBrush txtbrush = new TextureBrush(patternSrc, wm);
 
@@ -244,7 +244,7 @@ namespace Eltenix.SimpleDraw
                 // CompositingQuality.Invalid cannot be assigned to a Graphics, so that entry
                 // leaves the default quality in place.
                 if (!compQualityNameList[complex].Equals("Invalid")) {
-                    imageG.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), (string)compQualityNameList[complex]);
+                    imageG.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), compQualityNameList[complex]);
                 }
                 imageG.FillRectangle(txtbrush, 0, 0, image.Width, image.Height);
 

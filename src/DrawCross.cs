@@ -61,7 +61,7 @@ namespace Eltenix.SimpleDraw
 			get { return "十字";}
 		}
 
-		public nicoAE.Plugin.Utils.MediaType CorrespondingType {
+		public MediaType CorrespondingType {
 			get { return MediaType.Image; }
 		}
 
@@ -97,7 +97,7 @@ namespace Eltenix.SimpleDraw
 			array [6] = new PointFProperty ("アンカーポイント", new PointF (0f, 0f), float.MaxValue, float.MinValue, float.MaxValue, float.MinValue);
 			// By default the cross sits at the frame centre, using integer halves of the frame
 			// size.
-			array [7] = new PointFProperty ("位置", new PointF ((float)(this.mediaSize.Width / 2), (float)(this.mediaSize.Height / 2)), float.MaxValue, float.MinValue, float.MaxValue, float.MinValue);
+			array [7] = new PointFProperty ("位置", new PointF (this.mediaSize.Width / 2, this.mediaSize.Height / 2), float.MaxValue, float.MinValue, float.MaxValue, float.MinValue);
 			array [8] = new SizeFProperty ("スケール", new SizeF (100f, 100f), float.MaxValue, float.MinValue, float.MaxValue, float.MinValue);
 			array [9] = new RadianFProperty ("回転", 0, 0f);
 			array [10] = new BooleanProperty ("アンカーマーカー表示", false);
@@ -207,17 +207,16 @@ namespace Eltenix.SimpleDraw
 				if (mode == 1) {
 					// Transparency runs from 0 to 100 and becomes alpha from 0 to 255. For
 					// example, 100 gives 255 and 50 gives 127.
-					pen = new Pen (Color.FromArgb ((int)(foreTransparency * 255 / 100), (int)foreColor.R, (int)foreColor.G, (int)foreColor.B), lineWidth);
+					pen = new Pen (Color.FromArgb ((int)(foreTransparency * 255 / 100), foreColor.R, foreColor.G, foreColor.B), lineWidth);
 				} else {
 					// Any mode other than 0 or 1 uses the hatch pattern, with a fore colour and a
 					// back colour.
 					HatchStyle hatchStyle = (HatchStyle)Enum.Parse (typeof(HatchStyle), this.patternNameList [patternNo]);
-					HatchBrush brush = new HatchBrush (hatchStyle, Color.FromArgb ((int)(foreTransparency * 255 / 100), (int)foreColor.R, (int)foreColor.G, (int)foreColor.B), Color.FromArgb ((int)(backTransparency * 255 / 100), (int)backColor.R, (int)backColor.G, (int)backColor.B));
+					HatchBrush brush = new HatchBrush (hatchStyle, Color.FromArgb ((int)(foreTransparency * 255 / 100), foreColor.R, foreColor.G, foreColor.B), Color.FromArgb ((int)(backTransparency * 255 / 100), backColor.R, backColor.G, backColor.B));
 					pen = new Pen (brush, lineWidth);
 					brush.Dispose ();
 				}
-				int dashStyleIndex = dashStyle;
-				switch (dashStyleIndex) {
+				switch (dashStyle) {
 					case 0:
 						pen.DashStyle = DashStyle.Solid;
 						break;
@@ -233,18 +232,16 @@ namespace Eltenix.SimpleDraw
 					case 4:
 						pen.DashStyle = DashStyle.DashDotDot;
 						break;
-					default:
-						if (dashStyleIndex == 5) {
-							pen.DashStyle = DashStyle.Custom;
-							// In the custom dash style, the average of width and height is split
-							// into avgDashNum repeats of (avgDashLine + avgDashSpace) units. GDI+
-							// measures dash lengths in multiples of the pen width, so both lengths
-							// are divided by lineWidth. For example, 50x50 with 5 repeats, line 3,
-							// space 2 and width 3 gives a unit of 2, a pattern of {2, 1.33} and
-							// on-screen dashes of 6 px and 4 px.
-							float dashUnit = (width + height) / 2f / (float)avgDashNum / (float)(avgDashLine + avgDashSpace);
-							pen.DashPattern = new float[] { dashUnit * (float)avgDashLine / lineWidth, dashUnit * (float)avgDashSpace / lineWidth };
-						}
+					case 5:
+						pen.DashStyle = DashStyle.Custom;
+						// In the custom dash style, the average of width and height is split
+						// into avgDashNum repeats of (avgDashLine + avgDashSpace) units. GDI+
+						// measures dash lengths in multiples of the pen width, so both lengths
+						// are divided by lineWidth. For example, 50x50 with 5 repeats, line 3,
+						// space 2 and width 3 gives a unit of 2, a pattern of {2, 1.33} and
+						// on-screen dashes of 6 px and 4 px.
+						float dashUnit = (width + height) / 2f / avgDashNum / (avgDashLine + avgDashSpace);
+						pen.DashPattern = new float[] { dashUnit * avgDashLine / lineWidth, dashUnit * avgDashSpace / lineWidth };
 						break;
 				}
 				pen.DashCap = (DashCap)Enum.Parse (typeof(DashCap), this.dashCapNameList [dashCap]);
@@ -315,7 +312,7 @@ namespace Eltenix.SimpleDraw
 				graphics.TranslateTransform (-positionX - anchorX, -positionY - anchorY);
 				graphics.RotateTransform (angle, MatrixOrder.Append);
 				graphics.TranslateTransform (positionX, positionY, MatrixOrder.Append);
-				graphics.DrawImage (markerBitmap, positionX + anchorX - (float)(markerBitmap.Width / 2), positionY + anchorY - (float)(markerBitmap.Height / 2), (float)markerBitmap.Width, (float)markerBitmap.Height);
+				graphics.DrawImage (markerBitmap, positionX + anchorX - markerBitmap.Width / 2, positionY + anchorY - markerBitmap.Height / 2, markerBitmap.Width, markerBitmap.Height);
 				markerBitmap.Dispose ();
 				markerOuterPen.Dispose ();
 				markerInnerPen.Dispose ();

@@ -333,13 +333,13 @@ namespace Eltenix.SimpleDraw
 
 					//ドロー
 					var colorMat = new ColorMatrix();
-					colorMat.Matrix00 = (float)1;
-					colorMat.Matrix11 = (float)1;
-					colorMat.Matrix22 = (float)1;
+					colorMat.Matrix00 = 1;
+					colorMat.Matrix11 = 1;
+					colorMat.Matrix22 = 1;
 					// Only the alpha row is scaled, by opacity/100, which multiplies the per-pixel
 					// alpha of the whole ellipse bitmap.
 					colorMat.Matrix33 = propOpacity / 100;
-					colorMat.Matrix44 = (float)1;
+					colorMat.Matrix44 = 1;
 					var atr = new ImageAttributes();
 					atr.SetColorMatrix(colorMat);
 

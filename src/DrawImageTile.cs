@@ -145,7 +145,7 @@ namespace Eltenix.SimpleDraw {
 				cm.Matrix00 = 1f;
 				cm.Matrix11 = 1f;
 				cm.Matrix22 = 1f;
-				cm.Matrix33 = (float)Opacity / 100;
+				cm.Matrix33 = Opacity / 100;
 				cm.Matrix44 = 1f;
 				ImageAttributes ia = new ImageAttributes();
 				ia.SetColorMatrix(cm);

@@ -180,7 +180,7 @@ namespace Eltenix.SimpleDraw {
             }
 
             // Length of the line before scaling; (100, 100) gives about 141.4.
-            double vLength = Math.Sqrt(Math.Pow((double)vectorX, 2) + Math.Pow((double)vectorY, 2));
+            double vLength = Math.Sqrt(Math.Pow(vectorX, 2) + Math.Pow(vectorY, 2));
 
             // Any zero width, scale, opacity or length, or a fill mode of 0, skips drawing the
             // line; the anchor marker below can still be drawn.

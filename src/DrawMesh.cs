@@ -30,7 +30,7 @@ namespace Eltenix.SimpleDraw
 
         public MediaType CorrespondingType
         {
-            get { return  (MediaType.SimpleVideo); }
+            get { return MediaType.SimpleVideo; }
         }
         
         /// <summary>
@@ -184,13 +184,13 @@ namespace Eltenix.SimpleDraw
                     {
                         // Lines split the inset width evenly; with width 100, thick 2 and 4
                         // divisions, the first line is at 1 + 98/4 = 25.5.
-                        float x = thick / 2f + (float)(image.Width - thick) / (float)dasW * i;
+                        float x = thick / 2f + (float)(image.Width - thick) / dasW * i;
                         IG.DrawLine(pen, x, 0, x, image.Height);
                     }
 
                     for (int i = 1; i < dasH; i++)
                     {
-                        float y = thick / 2f + (float)(image.Height - thick) / (float)dasH * i;
+                        float y = thick / 2f + (float)(image.Height - thick) / dasH * i;
                         IG.DrawLine(pen, 0, y, image.Width, y);
                     }
 
@@ -231,7 +231,7 @@ namespace Eltenix.SimpleDraw
                     GFX.TranslateTransform(-Xpos - anchorX, -Ypos - anchorY);
                     GFX.RotateTransform(rtation, MatrixOrder.Append);
                     GFX.TranslateTransform(Xpos, Ypos, MatrixOrder.Append);
-                    GFX.DrawImage(aMarker, Xpos + anchorX - aMarker.Width / 2, Ypos + anchorY - aMarker.Height / 2, (float)aMarker.Width, (float)aMarker.Height);
+                    GFX.DrawImage(aMarker, Xpos + anchorX - aMarker.Width / 2, Ypos + anchorY - aMarker.Height / 2, aMarker.Width, aMarker.Height);
 
                     aMarker.Dispose();
                     markerOuter.Dispose();

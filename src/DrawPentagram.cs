@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace Eltenix.SimpleDraw
 {
-	public class DrawPentagram : nicoAE.Plugin.Interface.IEffect, IDisposable
+	public class DrawPentagram : IEffect, IDisposable
 	{
 		//このプラグインを行う編集点の動画サイズ
 		private Size mediaSize;
@@ -54,7 +54,7 @@ namespace Eltenix.SimpleDraw
 		public string Category { get { return "描画"; } }
 		public string PluginName { get { return "Pentagram"; } }
 		//編集ポインタのメディアタイプ
-		public MediaType CorrespondingType { get { return (MediaType)nicoAE.Plugin.Utils.MediaType.Video; } }
+		public MediaType CorrespondingType { get { return MediaType.Video; } }
 		#endregion
 
 		//編集画面UI
@@ -125,7 +125,7 @@ namespace Eltenix.SimpleDraw
 			Dictionary<string, int> dic = new Dictionary<string, int>();
 			for (int i = 0; i < property.Length; i++)
 			{
-				dic[(property[i] as IEffectProperty).PropertyName] = i;
+				dic[property[i].PropertyName] = i;
 			}
 			bool Valid = ((BooleanProperty)property[dic["有効"]]).TypeSafeValue;
 			float r = ((SingleProperty)property[dic["半径"]]).TypeSafeValue;
@@ -237,13 +237,13 @@ namespace Eltenix.SimpleDraw
 					}
 					switch (dashStyle)
 					{
-						case 0: lineBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid; break;
-						case 1: lineBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash; break;
-						case 2: lineBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot; break;
-						case 3: lineBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDot; break;
-						case 4: lineBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDotDot; break;
+						case 0: lineBrush.DashStyle = DashStyle.Solid; break;
+						case 1: lineBrush.DashStyle = DashStyle.Dash; break;
+						case 2: lineBrush.DashStyle = DashStyle.Dot; break;
+						case 3: lineBrush.DashStyle = DashStyle.DashDot; break;
+						case 4: lineBrush.DashStyle = DashStyle.DashDotDot; break;
 						case 5:
-							lineBrush.DashStyle = System.Drawing.Drawing2D.DashStyle.Custom;
+							lineBrush.DashStyle = DashStyle.Custom;
 							// This is five times the chord 2r·sin72°, the total length of the
 							// star's edges, since sin36°/sin18° = 2·cos18°. With r=50 it is about
 							// 475.5.

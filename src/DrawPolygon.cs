@@ -63,7 +63,7 @@ namespace Eltenix.SimpleDraw
 			{
 				// The effect applies to video, image and UnSepImage media. Audio is not included,
 				// which matches ProcessingAudio throwing.
-				return (MediaType)(MediaType.Video | MediaType.Image | MediaType.UnSepImage);
+				return MediaType.Video | MediaType.Image | MediaType.UnSepImage;
 			}
 		}
 
@@ -248,7 +248,7 @@ namespace Eltenix.SimpleDraw
 					// Converts degrees to radians. Vertex i sits at -90 + r*(i+1) degrees, so the
 					// last vertex always lands at 270 degrees, the top. For example, with 4
 					// corners r is 90, and the vertices fall at 0, 90, 180 and 270 degrees.
-					double param = 0.017453292519943295 * (rad + r * (i + 1));
+					double param = Math.PI / 180 * (rad + r * (i + 1));
 					ps[i] = new PointF(
 						fLineThickness * 2 + fRadius + fRadius * (float)Math.Cos(param),
 						fLineThickness * 2 + fRadius + fRadius * (float)Math.Sin(param)

@@ -341,8 +341,7 @@ namespace Eltenix.SimpleDraw {
 				// For example, 50 halves every pixel's alpha.
 				matrix.Matrix33 = Transparency / 100;
 				matrix.Matrix44 = 1;
-				ImageAttributes att;
-				att = new ImageAttributes();
+				ImageAttributes att = new ImageAttributes();
 				att.SetColorMatrix(matrix);
 
 				// Before the transform, the work bitmap is centred on (X, Y). Width/2 is integer

@@ -144,8 +144,7 @@ namespace Eltenix.SimpleDraw{
 			lo.MiterLimit = ((SingleProperty)miterLimit.GetProperty(index)).TypeSafeValue;
 			lo.PenAlignmentMode = ((SelectableProperty)penAlignmentMode.GetProperty(index)).TypeSafeValue;
 			
-			LineOptionProperty c = new LineOptionProperty(n, lo);
-			return c;
+			return new LineOptionProperty(n, lo);
 		}
 		
 		public void SetDefaultProperty(IEffectProperty property){

@@ -111,9 +111,7 @@ namespace Eltenix.SimpleDraw
             lo.AvgDashSpace = ((Int32Property)avgDashSpace.GetProperty(index)).TypeSafeValue;
             lo.PenAlignmentMode = ((SelectableProperty)penAlignmentMode.GetProperty(index)).TypeSafeValue;
 
-            LineOptionProperty lop = new LineOptionProperty(n, lo);
-            
-            return lop;
+            return new LineOptionProperty(n, lo);
         }
 
         /// <summary>
