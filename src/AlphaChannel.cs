@@ -61,7 +61,7 @@ namespace Eltenix.SimpleDraw {
 
 			// When disabled, the bitmap is returned untouched.
 			bool enabled = ((BooleanProperty)property[indDic["有効"]]).TypeSafeValue;
-			bool revert = ((BooleanProperty)property[indDic["反転"]]).TypeSafeValue;
+			bool invert = ((BooleanProperty)property[indDic["反転"]]).TypeSafeValue;
 
 			if (enabled) {
 				// Only the alpha row feeds R, G and B, and alpha is forced to 1 by the last row.
@@ -88,7 +88,7 @@ namespace Eltenix.SimpleDraw {
 				// alpha-to-gray step a second time.
 				imgattribute.ClearColorMatrix();
 
-				if (revert) {
+				if (invert) {
 					// Maps each opaque gray level i to 255-i, e.g. 0 to 255 and 200 to 55; after
 					// the first pass every pixel is opaque gray, so all of them are covered.
 					ColorMap[] colormap = new ColorMap[256];

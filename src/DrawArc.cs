@@ -85,8 +85,8 @@ namespace Eltenix.SimpleDraw
         {
             // The shape fill defaults to mode 0 (none), while the line fill keeps the constructor
             // default of solid.
-            ColorPatternOption EndSetting = new ColorPatternOption();
-            EndSetting.Mode = 0;
+            ColorPatternOption shapeFill = new ColorPatternOption();
+            shapeFill.Mode = 0;
             return new IEffectProperty[]
             {
                 new BooleanProperty("有効",true),//0
@@ -106,7 +106,7 @@ namespace Eltenix.SimpleDraw
 
                 new LineOptionProperty("線の形",new LineOption()),//12
                 new ColorPatternOptionProperty("線の塗りつぶし",new ColorPatternOption()),//13
-                new ColorPatternOptionProperty("図形の塗りつぶし",EndSetting),//14
+                new ColorPatternOptionProperty("図形の塗りつぶし",shapeFill),//14
                 new BooleanProperty("線を下にする",false),//15
                 new GraphicsQualityOptionProperty("品質",new GraphicsQualityOption()),//16
             };
@@ -177,7 +177,7 @@ namespace Eltenix.SimpleDraw
             float figCoFTr = ((ColorPatternOptionProperty)property[pname["図形の塗りつぶし"]]).ForeTransparency;
             Color figCoBa = ((ColorPatternOptionProperty)property[pname["図形の塗りつぶし"]]).BackColor;
             float figCoBTr = ((ColorPatternOptionProperty)property[pname["図形の塗りつぶし"]]).BackTransparency;
-            bool backShow = ((BooleanProperty)property[pname["線を下にする"]]).TypeSafeValue;
+            bool lineUnder = ((BooleanProperty)property[pname["線を下にする"]]).TypeSafeValue;
             int interpM = ((GraphicsQualityOptionProperty)property[pname["品質"]]).InterpolationMode;
             int smoothM = ((GraphicsQualityOptionProperty)property[pname["品質"]]).SmoothingMode;
             int pixelOffsetM = ((GraphicsQualityOptionProperty)property[pname["品質"]]).PixelOffsetMode;
@@ -201,18 +201,18 @@ namespace Eltenix.SimpleDraw
                 // Offscreen canvas padded by twice the line width on each side (4 × width in
                 // total), so a thick stroke drawn around a pie placed at (2w, 2w) is not clipped.
                 // For example, size 100×100 with width 5 gives a 120×120 bitmap.
-                Bitmap npic = new Bitmap(Math.Max(1, (int)(sizeW + sLineW * 4)), Math.Max(1, (int)(sizeH + sLineW * 4)));
-                Graphics objImg = Graphics.FromImage(npic);
+                Bitmap arcBitmap = new Bitmap(Math.Max(1, (int)(sizeW + sLineW * 4)), Math.Max(1, (int)(sizeH + sLineW * 4)));
+                Graphics arcGraphics = Graphics.FromImage(arcBitmap);
                 if (!interModeNameList[interpM].Equals("Invalid"))
-                { objImg.InterpolationMode = (InterpolationMode)Enum.Parse(typeof(InterpolationMode), interModeNameList[interpM]); }
+                { arcGraphics.InterpolationMode = (InterpolationMode)Enum.Parse(typeof(InterpolationMode), interModeNameList[interpM]); }
                 if (!smoothingModeNameList[smoothM].Equals("Invalid"))
-                { objImg.SmoothingMode = (SmoothingMode)Enum.Parse(typeof(SmoothingMode), smoothingModeNameList[smoothM]); }
+                { arcGraphics.SmoothingMode = (SmoothingMode)Enum.Parse(typeof(SmoothingMode), smoothingModeNameList[smoothM]); }
                 if (!pixelOffsetNameList[pixelOffsetM].Equals("Invalid"))
-                { objImg.PixelOffsetMode = (PixelOffsetMode)Enum.Parse(typeof(PixelOffsetMode), pixelOffsetNameList[pixelOffsetM]); }
+                { arcGraphics.PixelOffsetMode = (PixelOffsetMode)Enum.Parse(typeof(PixelOffsetMode), pixelOffsetNameList[pixelOffsetM]); }
                 if (!compQualityNameList[compQualityM].Equals("Invalid"))
-                { objImg.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), compQualityNameList[compQualityM]); }//コンポジットクオリティ
+                { arcGraphics.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), compQualityNameList[compQualityM]); }//コンポジットクオリティ
                 //図形の塗りつぶし手前
-                if (!backShow)
+                if (!lineUnder)
                 {
                     if (figCoMode == 1)
                     {
@@ -222,7 +222,7 @@ namespace Eltenix.SimpleDraw
                         // Start and sweep both combine full turns (Rotate × 360) with the residual
                         // Angle in degrees. The same expression must stay identical across every
                         // FillPie, DrawArc and DrawPie call so that fill and outline line up.
-                        objImg.FillPie(brush, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
+                        arcGraphics.FillPie(brush, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brush.Dispose();
                     }
                     else if (figCoMode == 2)
@@ -230,7 +230,7 @@ namespace Eltenix.SimpleDraw
                         
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[figCoPatNo]);
                         HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B), Color.FromArgb((int)(figCoBTr * 255 / 100), figCoBa.R, figCoBa.G, figCoBa.B));
-                        objImg.FillPie(brushPat, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
+                        arcGraphics.FillPie(brushPat, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brushPat.Dispose();
                     }
                 }
@@ -316,21 +316,21 @@ namespace Eltenix.SimpleDraw
                     pen.Alignment = (PenAlignment)Enum.Parse(typeof(PenAlignment), penAlignNameList[penAlignM]);
                     if (arc)
                     {
-                        objImg.DrawArc(pen, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
+                        arcGraphics.DrawArc(pen, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                     }
                     else
                     {
-                        objImg.DrawPie(pen, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
+                        arcGraphics.DrawPie(pen, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                     }
                     pen.Dispose();
                 }
                 //図形の塗りつぶし後
-                if (backShow)
+                if (lineUnder)
                 {
                     if (figCoMode == 1)
                     {
                         SolidBrush brush = new SolidBrush(Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B));
-                        objImg.FillPie(brush, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
+                        arcGraphics.FillPie(brush, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brush.Dispose();
                     }
                     else if (figCoMode == 2)
@@ -338,7 +338,7 @@ namespace Eltenix.SimpleDraw
 
                         HatchStyle hs = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[figCoPatNo]);
                         HatchBrush brushPat = new HatchBrush(hs, Color.FromArgb((int)(figCoFTr * 255 / 100), figCoFo.R, figCoFo.G, figCoFo.B), Color.FromArgb((int)(figCoBTr * 255 / 100), figCoBa.R, figCoBa.G, figCoBa.B));
-                        objImg.FillPie(brushPat, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
+                        arcGraphics.FillPie(brushPat, sLineW * 2, sLineW * 2, sizeW, sizeH, rotateSA * 360 + angleSA, rotateSW * 360 + angleSW);
                         brushPat.Dispose();
                     }
                 }
@@ -350,21 +350,21 @@ namespace Eltenix.SimpleDraw
                 gr.ScaleTransform(scaleW / 100, scaleH / 100, MatrixOrder.Append);
                 gr.RotateTransform(angle, MatrixOrder.Append);
                 gr.TranslateTransform(positionX, positionY, MatrixOrder.Append);
-                ColorMatrix matrx = new ColorMatrix();
-                matrx.Matrix00 = 1;
-                matrx.Matrix11 = 1;
-                matrx.Matrix22 = 1;
+                ColorMatrix matrix = new ColorMatrix();
+                matrix.Matrix00 = 1;
+                matrix.Matrix11 = 1;
+                matrix.Matrix22 = 1;
                 // Only alpha is scaled; colour channels pass through unchanged. Opacity 50 halves
                 // every pixel's alpha.
-                matrx.Matrix33 = opacity / 100;
-                matrx.Matrix44 = 1;
-                ImageAttributes imgaAttr = new ImageAttributes();
-                imgaAttr.SetColorMatrix(matrx);
-                gr.DrawImage(npic, new Rectangle((int)(positionX - npic.Width / 2), (int)(positionY - npic.Height / 2), npic.Width, npic.Height), 0, 0, npic.Width, npic.Height, GraphicsUnit.Pixel, imgaAttr);
+                matrix.Matrix33 = opacity / 100;
+                matrix.Matrix44 = 1;
+                ImageAttributes imageAttr = new ImageAttributes();
+                imageAttr.SetColorMatrix(matrix);
+                gr.DrawImage(arcBitmap, new Rectangle((int)(positionX - arcBitmap.Width / 2), (int)(positionY - arcBitmap.Height / 2), arcBitmap.Width, arcBitmap.Height), 0, 0, arcBitmap.Width, arcBitmap.Height, GraphicsUnit.Pixel, imageAttr);
 
-                npic.Dispose();
-                objImg.Dispose();
-                imgaAttr.Dispose();
+                arcBitmap.Dispose();
+                arcGraphics.Dispose();
+                imageAttr.Dispose();
             }
             // The marker is drawn even when the shape itself was skipped for zero size, scale or
             // opacity.

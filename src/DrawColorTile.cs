@@ -157,7 +157,7 @@ namespace Eltenix.SimpleDraw
 
             bool anchormarker = ((BooleanProperty)property[nametable["アンカーマーカー表示"]]).TypeSafeValue;
 
-            int complex = ((SelectableProperty)property[nametable["品質"]]).TypeSafeValue;
+            int quality = ((SelectableProperty)property[nametable["品質"]]).TypeSafeValue;
 
             if (exec)
             {
@@ -243,8 +243,8 @@ namespace Eltenix.SimpleDraw
                 Graphics imageG = Graphics.FromImage(image);
                 // CompositingQuality.Invalid cannot be assigned to a Graphics, so that entry
                 // leaves the default quality in place.
-                if (!compQualityNameList[complex].Equals("Invalid")) {
-                    imageG.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), compQualityNameList[complex]);
+                if (!compQualityNameList[quality].Equals("Invalid")) {
+                    imageG.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), compQualityNameList[quality]);
                 }
                 imageG.FillRectangle(txtbrush, 0, 0, image.Width, image.Height);
 

@@ -178,8 +178,7 @@ namespace Eltenix.SimpleDraw
 			Color propFillBackColor = ((ColorPatternOptionProperty)property[dic["図形の塗りつぶし"]]).BackColor;
 			float propFillBackOpacity = ((ColorPatternOptionProperty)property[dic["図形の塗りつぶし"]]).BackTransparency;
 			// When this is true, the fill is painted after the outline and covers its inner half.
-			// The variable name describes the opposite of what the flag does.
-			bool propLineFront = ((BooleanProperty)property[dic["線を下にする"]]).TypeSafeValue;
+			bool propLineUnder = ((BooleanProperty)property[dic["線を下にする"]]).TypeSafeValue;
 			int propInterMode = ((GraphicsQualityOptionProperty)property[dic["品質"]]).InterpolationMode;
 			int propSmoothMode = ((GraphicsQualityOptionProperty)property[dic["品質"]]).SmoothingMode;
 			int propPixelMode = ((GraphicsQualityOptionProperty)property[dic["品質"]]).PixelOffsetMode;
@@ -218,7 +217,7 @@ namespace Eltenix.SimpleDraw
 						drawGraph.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), compQualityNameList[propQualityMode]);
 
 					//塗りつぶし
-					if (!propLineFront)
+					if (!propLineUnder)
 					{
 						// Mode 0 draws no fill, 1 draws a solid fill and 2 draws a hatch fill.
 						if (propFillPattern == 1)
@@ -305,7 +304,7 @@ namespace Eltenix.SimpleDraw
 					}
 
 					//線を下にする
-					if (propLineFront)
+					if (propLineUnder)
 					{
 						if (propFillPattern == 1)
 						{

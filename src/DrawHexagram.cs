@@ -228,7 +228,7 @@ namespace Eltenix.SimpleDraw
             float moveY = ((PointFProperty)property[list["位置"]]).Y;
             float scaleX = ((SizeFProperty)property[list["スケール"]]).Width;
             float scaleY = ((SizeFProperty)property[list["スケール"]]).Height;
-            float radian = ((RadianFProperty)property[list["回転"]]).Angle;
+            float angle = ((RadianFProperty)property[list["回転"]]).Angle;
             bool anchorEnabled = ((BooleanProperty)property[list["アンカーマーカー表示"]]).TypeSafeValue;
             int dashStyle = ((LineOptionProperty)property[list["線の形"]]).DashStyle;
             int dashCap = ((LineOptionProperty)property[list["線の形"]]).DashCap;
@@ -252,7 +252,7 @@ namespace Eltenix.SimpleDraw
             Color hlBackColor = ((ColorPatternOptionProperty)property[list["図形の塗りつぶし"]]).BackColor;
             float hlBackTrans = ((ColorPatternOptionProperty)property[list["図形の塗りつぶし"]]).BackTransparency;
             int fillMode = ((ColorPatternOptionProperty)property[list["図形の塗りつぶし"]]).FillMode;
-            bool Switch = ((BooleanProperty)property[list["線を下にする"]]).TypeSafeValue;
+            bool lineUnder = ((BooleanProperty)property[list["線を下にする"]]).TypeSafeValue;
             int interMode = ((GraphicsQualityOptionProperty)property[list["品質"]]).InterpolationMode;
             int smoothingMode = ((GraphicsQualityOptionProperty)property[list["品質"]]).SmoothingMode;
             int pixelOffsetMode = ((GraphicsQualityOptionProperty)property[list["品質"]]).PixelOffsetMode;
@@ -339,7 +339,7 @@ namespace Eltenix.SimpleDraw
                 hPath.AddPolygon(hPoint2);
 
                 //その４４塗りつぶしの色のプロパティ
-                if (Switch!=true)
+                if (lineUnder!=true)
                 {
                     // Mode 0 means no fill. That is the default for the shape fill, set through
                     // ColorNone in GetDefaultProperty.
@@ -422,7 +422,7 @@ namespace Eltenix.SimpleDraw
                 }
 
                 //その３瓶ボディは線の後
-                if (Switch == true)
+                if (lineUnder == true)
                 {
                     if (hlPatternMode == 1)
                     {
@@ -450,7 +450,7 @@ namespace Eltenix.SimpleDraw
                 // Scale is entered as a percentage, so 100 means unchanged. It is non-zero here
                 // because zero scale skips the whole block.
                 g.ScaleTransform(scaleX / 100f, scaleY / 100f, MatrixOrder.Append);
-                g.RotateTransform(radian, MatrixOrder.Append);
+                g.RotateTransform(angle, MatrixOrder.Append);
                 g.TranslateTransform(moveX, moveY, MatrixOrder.Append);
 
                 ColorMatrix clMx = new ColorMatrix();
@@ -484,28 +484,28 @@ namespace Eltenix.SimpleDraw
                 {
                     Bitmap anchorMarker = new Bitmap(50, 50);
                     Graphics anchorGraph = Graphics.FromImage(anchorMarker);
-                    Pen blueLine = new Pen(Color.Yellow, 5.0f);
-                    Pen redLine = new Pen(Color.Blue, 1.0f);
+                    Pen yellowLine = new Pen(Color.Yellow, 5.0f);
+                    Pen blueLine = new Pen(Color.Blue, 1.0f);
                     anchorGraph.DrawEllipse(Pens.White, new RectangleF(16, 16, 18, 18));
                     anchorGraph.DrawEllipse(Pens.Black, new RectangleF(18, 18, 14, 14));
+                    anchorGraph.DrawLine(yellowLine, 0, 25, 50, 25);
+                    anchorGraph.DrawLine(yellowLine, 25, 0, 25, 50);
                     anchorGraph.DrawLine(blueLine, 0, 25, 50, 25);
                     anchorGraph.DrawLine(blueLine, 25, 0, 25, 50);
-                    anchorGraph.DrawLine(redLine, 0, 25, 50, 25);
-                    anchorGraph.DrawLine(redLine, 25, 0, 25, 50);
                     // The marker gets the same pivot and rotation as the star but no scaling, so
                     // it always appears at 50x50 pixels. It is centred on position plus anchor,
                     // which is the fixed point of the transform.
                     g.ResetTransform();
                     g.TranslateTransform(-moveX - anchorX, -moveY - anchorY);
-                    g.RotateTransform(radian , MatrixOrder.Append);
+                    g.RotateTransform(angle , MatrixOrder.Append);
                     g.TranslateTransform(moveX, moveY, MatrixOrder.Append);
                     g.DrawImage(anchorMarker,
                         moveX + anchorX - anchorMarker.Width / 2,
                         moveY + anchorY - anchorMarker.Height / 2,
                         anchorMarker.Width, anchorMarker.Height);
                     anchorMarker.Dispose();
+                    yellowLine.Dispose();
                     blueLine.Dispose();
-                    redLine.Dispose();
                     anchorGraph.Dispose();
                 }
             }

@@ -125,7 +125,7 @@ namespace Eltenix.SimpleDraw {
             float vectorX = ((PointFProperty)property[m["ベクトル"]]).X;
             float vectorY = ((PointFProperty)property[m["ベクトル"]]).Y;
             float strokeWidth = ((SingleProperty)property[m["太さ"]]).TypeSafeValue;
-            float alpha = ((SingleProperty)property[m["不透明度"]]).TypeSafeValue;
+            float opacity = ((SingleProperty)property[m["不透明度"]]).TypeSafeValue;
 
             float anchorX = ((PointFProperty)property[m["アンカーポイント"]]).X;
             float anchorY = ((PointFProperty)property[m["アンカーポイント"]]).Y;
@@ -188,7 +188,7 @@ namespace Eltenix.SimpleDraw {
                 && strokeWidth != 0
                 && scaleX != 0
                 && scaleY != 0
-                && alpha != 0
+                && opacity != 0
                 && vLength != 0
                 && colorMode != 0) {
                 // Twice the vector extent keeps the line's start at the centre whatever its sign,
@@ -299,7 +299,7 @@ namespace Eltenix.SimpleDraw {
                 cm.Matrix00 = 1;
                 cm.Matrix11 = 1;
                 cm.Matrix22 = 1;
-                cm.Matrix33 = alpha / 100;
+                cm.Matrix33 = opacity / 100;
                 cm.Matrix44 = 1;
 
                 ImageAttributes ia = new ImageAttributes();

@@ -109,8 +109,8 @@ namespace Eltenix.SimpleDraw
             int dasH = ((SizeProperty)property[prd["アイテム分割"]]).Height;
             int thick = ((Int32Property)property[prd["線の太さ"]]).TypeSafeValue;
             int linetype = ((SelectableProperty)property[prd["線の形"]]).TypeSafeValue;
-            Color blc = ((ColorProperty)property[prd["線の色"]]).TypeSafeValue;
-            Single blp = ((SingleProperty)property[prd["線の不透明度"]]).TypeSafeValue;
+            Color lineColor = ((ColorProperty)property[prd["線の色"]]).TypeSafeValue;
+            Single lineOpacity = ((SingleProperty)property[prd["線の不透明度"]]).TypeSafeValue;
             Single dasLength = ((SingleProperty)property[prd["破線の単位長"]]).TypeSafeValue;
             Single anchorX = ((PointFProperty)property[prd["アンカーポイント"]]).X;
             Single anchorY = ((PointFProperty)property[prd["アンカーポイント"]]).Y;
@@ -118,7 +118,7 @@ namespace Eltenix.SimpleDraw
             Single Ypos = ((PointFProperty)property[prd["位置"]]).Y;
             Single scaleX = ((SizeFProperty)property[prd["スケール"]]).Width;
             Single scaleY = ((SizeFProperty)property[prd["スケール"]]).Height;
-            Single rtation = ((RadianFProperty)property[prd["回転"]]).Angle;
+            Single rotation = ((RadianFProperty)property[prd["回転"]]).Angle;
             Boolean amVisible = ((BooleanProperty)property[prd["アンカーマーカー表示"]]).TypeSafeValue;
 
             //Graphics
@@ -127,8 +127,8 @@ namespace Eltenix.SimpleDraw
                 Graphics GFX = Graphics.FromImage(image);
                 Pen pen = new Pen(
                     Color.FromArgb(
-                            (int)(blp * 255 / 100),
-                            blc.R, blc.G, blc.B),
+                            (int)(lineOpacity * 255 / 100),
+                            lineColor.R, lineColor.G, lineColor.B),
                         thick);
 
                 switch (linetype)
@@ -167,7 +167,7 @@ namespace Eltenix.SimpleDraw
                     // then scale (percent), rotation and position are applied in that order.
                     tb.TranslateTransform( -anchorX -spW/2, -anchorY -spH/2, MatrixOrder.Append);
                     tb.ScaleTransform(scaleX / 100, scaleY / 100, MatrixOrder.Append);
-                    tb.RotateTransform(rtation, MatrixOrder.Append);
+                    tb.RotateTransform(rotation, MatrixOrder.Append);
                     tb.TranslateTransform(Xpos, Ypos, MatrixOrder.Append);
                 }
                 else
@@ -200,7 +200,7 @@ namespace Eltenix.SimpleDraw
 
                     tb.TranslateTransform( - anchorX, -anchorY, MatrixOrder.Append);
                     tb.ScaleTransform(scaleX / 100, scaleY / 100, MatrixOrder.Append);
-                    tb.RotateTransform(rtation, MatrixOrder.Append);
+                    tb.RotateTransform(rotation, MatrixOrder.Append);
                     tb.TranslateTransform(Xpos, Ypos, MatrixOrder.Append);
                 }
                 // Filling the whole frame with the transformed brush draws the grid on top of the
@@ -229,7 +229,7 @@ namespace Eltenix.SimpleDraw
                     // on GFX does not carry over.
                     GFX.ResetTransform();
                     GFX.TranslateTransform(-Xpos - anchorX, -Ypos - anchorY);
-                    GFX.RotateTransform(rtation, MatrixOrder.Append);
+                    GFX.RotateTransform(rotation, MatrixOrder.Append);
                     GFX.TranslateTransform(Xpos, Ypos, MatrixOrder.Append);
                     GFX.DrawImage(aMarker, Xpos + anchorX - aMarker.Width / 2, Ypos + anchorY - aMarker.Height / 2, aMarker.Width, aMarker.Height);
 

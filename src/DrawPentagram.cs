@@ -83,8 +83,8 @@ namespace Eltenix.SimpleDraw
 		//コントロールに対応する、プロパティと初期値を返します。
 		public IEffectProperty[] GetDefaultProperty()
 		{
-			ColorPatternOption ct = new ColorPatternOption();
-			ct.Mode = (int)ColorPatternMode.色;
+			ColorPatternOption shapeFill = new ColorPatternOption();
+			shapeFill.Mode = (int)ColorPatternMode.色;
 			return new IEffectProperty[]
 			{
 				new BooleanProperty("有効",true),
@@ -98,7 +98,7 @@ namespace Eltenix.SimpleDraw
 				new BooleanProperty("アンカーマーカー表示",false),
 				new LineOptionProperty("線の形",new LineOption()),
 				new ColorPatternOptionProperty("線の塗りつぶし",new ColorPatternOption()),
-				new ColorPatternOptionProperty("図形の塗りつぶし",ct),
+				new ColorPatternOptionProperty("図形の塗りつぶし",shapeFill),
 				new BooleanProperty("線を下にする",false),
 				new GraphicsQualityOptionProperty("品質", new GraphicsQualityOption()),
 			};
@@ -225,47 +225,47 @@ namespace Eltenix.SimpleDraw
 				// the dash maths below.
 				if (lth != 0 && ltMode != (int)ColorPatternMode.なし)
 				{
-					Pen lineBrush;
+					Pen linePen;
 					if (ltMode == (int)ColorPatternMode.色)
-						lineBrush = new Pen(Color.FromArgb((int)(ltFoTp * 255 / 100), ltFore.R, ltFore.G, ltFore.B), lth);
+						linePen = new Pen(Color.FromArgb((int)(ltFoTp * 255 / 100), ltFore.R, ltFore.G, ltFore.B), lth);
 					else
 					{
 						HatchStyle ltStyle = (HatchStyle)Enum.Parse(typeof(HatchStyle), patternNameList[ltPtNo]);
 						var ltHatchBrush = new HatchBrush(ltStyle, Color.FromArgb((int)(ltFoTp * 255 / 100), ltFore.R, ltFore.G, ltFore.B), Color.FromArgb((int)(ltBaTp * 255 / 100), ltBack.R, ltBack.G, ltBack.B));
-						lineBrush = new Pen(ltHatchBrush, lth);
+						linePen = new Pen(ltHatchBrush, lth);
 						ltHatchBrush.Dispose();
 					}
 					switch (dashStyle)
 					{
-						case 0: lineBrush.DashStyle = DashStyle.Solid; break;
-						case 1: lineBrush.DashStyle = DashStyle.Dash; break;
-						case 2: lineBrush.DashStyle = DashStyle.Dot; break;
-						case 3: lineBrush.DashStyle = DashStyle.DashDot; break;
-						case 4: lineBrush.DashStyle = DashStyle.DashDotDot; break;
+						case 0: linePen.DashStyle = DashStyle.Solid; break;
+						case 1: linePen.DashStyle = DashStyle.Dash; break;
+						case 2: linePen.DashStyle = DashStyle.Dot; break;
+						case 3: linePen.DashStyle = DashStyle.DashDot; break;
+						case 4: linePen.DashStyle = DashStyle.DashDotDot; break;
 						case 5:
-							lineBrush.DashStyle = DashStyle.Custom;
+							linePen.DashStyle = DashStyle.Custom;
 							// This is five times the chord 2r·sin72°, the total length of the
 							// star's edges, since sin36°/sin18° = 2·cos18°. With r=50 it is about
 							// 475.5.
-							double innerRad = r * 5 * Math.Sin(Math.PI * 36 / 180) / Math.Sin(Math.PI * 18 / 180);
+							double outlineLength = r * 5 * Math.Sin(Math.PI * 36 / 180) / Math.Sin(Math.PI * 18 / 180);
 							// The edge length is split into avgDashNum repeats of (avgDashLine +
 							// avgDashSpace) units. With 475.5, 10 repeats and 2 + 1 units, one
 							// unit is about 15.85 px.
-							double avgDash = innerRad / avgDashNum / (avgDashLine + avgDashSpace);
+							double avgDash = outlineLength / avgDashNum / (avgDashLine + avgDashSpace);
 							// DashPattern is measured in pen widths, so the pixel lengths are
 							// divided by lth. With lth=5 the example gives {6.34, 3.17}.
-							lineBrush.DashPattern = new[] { (float)(avgDash * avgDashLine / lth), (float)(avgDash * avgDashSpace / lth) };
+							linePen.DashPattern = new[] { (float)(avgDash * avgDashLine / lth), (float)(avgDash * avgDashSpace / lth) };
 							break;
 					}
-					lineBrush.DashCap = (DashCap)Enum.Parse(typeof(DashCap), dashCapNameList[dashCap]);
+					linePen.DashCap = (DashCap)Enum.Parse(typeof(DashCap), dashCapNameList[dashCap]);
 					// DashOffset is also in pen widths. The negation shifts the dashes the other
 					// way from the raw value.
-					lineBrush.DashOffset = -dashOffset / lth;
-					lineBrush.LineJoin = (LineJoin)Enum.Parse(typeof(LineJoin), lineJoinNameList[lineJoin]);
-					lineBrush.MiterLimit = miter;
-					lineBrush.Alignment = (PenAlignment)Enum.Parse(typeof(PenAlignment), penAlignNameList[penAlignMode]);
-					tGp.DrawPolygon(lineBrush, cnr);
-					lineBrush.Dispose();
+					linePen.DashOffset = -dashOffset / lth;
+					linePen.LineJoin = (LineJoin)Enum.Parse(typeof(LineJoin), lineJoinNameList[lineJoin]);
+					linePen.MiterLimit = miter;
+					linePen.Alignment = (PenAlignment)Enum.Parse(typeof(PenAlignment), penAlignNameList[penAlignMode]);
+					tGp.DrawPolygon(linePen, cnr);
+					linePen.Dispose();
 				}
 				// With lt2Top true the fill is painted after the outline, so it covers the inner
 				// half of the stroke.

@@ -95,9 +95,9 @@ namespace Eltenix.SimpleDraw
 
 		public IEffectProperty[] GetDefaultProperty()
 		{
-			ColorPatternOption option2 = new ColorPatternOption();
+			ColorPatternOption shapeFill = new ColorPatternOption();
 			// Mode 0 means the shape starts with no fill and only the outline is drawn.
-			option2.Mode = 0;
+			shapeFill.Mode = 0;
 			
 			IEffectProperty[] ret = new IEffectProperty[]
 			{
@@ -114,7 +114,7 @@ namespace Eltenix.SimpleDraw
 
 				,new LineOptionProperty("線の形", new LineOption())
 				,new ColorPatternOptionProperty("線の塗りつぶし", new ColorPatternOption())
-				,new ColorPatternOptionProperty("図形の塗りつぶし", option2)
+				,new ColorPatternOptionProperty("図形の塗りつぶし", shapeFill)
 
 				,new BooleanProperty("線を下にする", false)
 				,new GraphicsQualityOptionProperty("品質", new GraphicsQualityOption())
@@ -194,7 +194,7 @@ namespace Eltenix.SimpleDraw
 			Color	cFillBack	    = ((ColorPatternOptionProperty)property	[number["図形の塗りつぶし"	]]).BackColor;
 			float	fFillingBackT	= ((ColorPatternOptionProperty)property	[number["図形の塗りつぶし"	]]).BackTransparency;
 
-			bool	bShadowRev	    = ((BooleanProperty)property		[number["線を下にする"	    ]]).TypeSafeValue;
+			bool	bLineUnder	    = ((BooleanProperty)property		[number["線を下にする"	    ]]).TypeSafeValue;
 			int		nInterMode		= ((GraphicsQualityOptionProperty)property	[number["品質"		]]).InterpolationMode;
 			int		nSmoothingMode	= ((GraphicsQualityOptionProperty)property	[number["品質"		]]).SmoothingMode;
 			int		nPixelMode		= ((GraphicsQualityOptionProperty)property	[number["品質"		]]).PixelOffsetMode;
@@ -235,20 +235,21 @@ namespace Eltenix.SimpleDraw
 					drawg.PixelOffsetMode = (PixelOffsetMode)Enum.Parse(typeof(PixelOffsetMode), this.pixelOffsetNameList[nPixelMode]);
 				if (!this.compQualityNameList[nCompMode].Equals("Invalid"))
 					drawg.CompositingQuality = (CompositingQuality)Enum.Parse(typeof(CompositingQuality), this.compQualityNameList[nCompMode]);
-				// The start angle of -90 puts one corner at the top. r is the angle between
-				// corners in degrees. nCorners has a default range of 3 to 30, and a value of 0
-				// would make r infinite.
-				double rad = -90; float r = 360.0F / nCorners;
+				// The start angle of -90 puts one corner at the top. stepAngle is the angle
+				// between corners in degrees. nCorners has a default range of 3 to 30, and a
+				// value of 0 would make stepAngle infinite.
+				double startAngle = -90; float stepAngle = 360.0F / nCorners;
 
 				//---多角形作成---
 				PointF[] ps = new PointF[nCorners];
 				//頂点計算
 				for (int i = 0; i < ps.Length; i++)
 				{
-					// Converts degrees to radians. Vertex i sits at -90 + r*(i+1) degrees, so the
-					// last vertex always lands at 270 degrees, the top. For example, with 4
-					// corners r is 90, and the vertices fall at 0, 90, 180 and 270 degrees.
-					double param = Math.PI / 180 * (rad + r * (i + 1));
+					// Converts degrees to radians. Vertex i sits at -90 + stepAngle*(i+1) degrees,
+					// so the last vertex always lands at 270 degrees, the top. For example, with 4
+					// corners stepAngle is 90, and the vertices fall at 0, 90, 180 and 270
+					// degrees.
+					double param = Math.PI / 180 * (startAngle + stepAngle * (i + 1));
 					ps[i] = new PointF(
 						fLineThickness * 2 + fRadius + fRadius * (float)Math.Cos(param),
 						fLineThickness * 2 + fRadius + fRadius * (float)Math.Sin(param)
@@ -257,7 +258,7 @@ namespace Eltenix.SimpleDraw
 
 				//---図形をビットマップへ転写---
 				//前面に敷く
-				if (bShadowRev == false)
+				if (bLineUnder == false)
 				{
 					//塗りつぶし
 					if (nFillingMode == 1)
@@ -338,7 +339,7 @@ namespace Eltenix.SimpleDraw
 					p.Dispose();
 				}
 				//裏面に敷く
-				if (bShadowRev == true)
+				if (bLineUnder == true)
 				{
 					//塗りつぶし
 					if (nFillingMode == 1)
@@ -394,14 +395,14 @@ namespace Eltenix.SimpleDraw
 				if (bAnchorMarkerShow)
 				{
 					//anchor marker
-					Bitmap surpportImage = new Bitmap(50, 50);
-					Graphics surpportg = Graphics.FromImage(surpportImage);
+					Bitmap markerImage = new Bitmap(50, 50);
+					Graphics markerGraphics = Graphics.FromImage(markerImage);
 					Pen mPen = new Pen(Color.Yellow, 5);
 					Pen mBluePen = new Pen(Color.Blue, 1);
-					surpportg.DrawEllipse(Pens.White, new RectangleF(16, 16, 18, 18));
-					surpportg.DrawEllipse(Pens.Black, new RectangleF(18, 18, 14, 14));
-					surpportg.DrawLine(mPen, 0, 25, 50, 25); surpportg.DrawLine(mPen, 25, 0, 25, 50);
-					surpportg.DrawLine(mBluePen, 0, 25, 50, 25); surpportg.DrawLine(mBluePen, 25, 0, 25, 50);
+					markerGraphics.DrawEllipse(Pens.White, new RectangleF(16, 16, 18, 18));
+					markerGraphics.DrawEllipse(Pens.Black, new RectangleF(18, 18, 14, 14));
+					markerGraphics.DrawLine(mPen, 0, 25, 50, 25); markerGraphics.DrawLine(mPen, 25, 0, 25, 50);
+					markerGraphics.DrawLine(mBluePen, 0, 25, 50, 25); markerGraphics.DrawLine(mBluePen, 25, 0, 25, 50);
 					
 					// The marker transform has no scale step, so the marker keeps its size at any
 					// scale and only rotates with the shape.
@@ -409,11 +410,11 @@ namespace Eltenix.SimpleDraw
 					g.TranslateTransform(-fPositionX - fAnchorX, -fPositionY - fAnchorY);
 					g.RotateTransform(fRotation, MatrixOrder.Append);
 					g.TranslateTransform(fPositionX, fPositionY, MatrixOrder.Append);
-					g.DrawImage(surpportImage, fPositionX + fAnchorX - surpportImage.Width / 2, fPositionY + fAnchorY - surpportImage.Height / 2, surpportImage.Width, surpportImage.Height);
-					surpportImage.Dispose();
+					g.DrawImage(markerImage, fPositionX + fAnchorX - markerImage.Width / 2, fPositionY + fAnchorY - markerImage.Height / 2, markerImage.Width, markerImage.Height);
+					markerImage.Dispose();
 					mPen.Dispose();
 					mBluePen.Dispose();
-					surpportg.Dispose();
+					markerGraphics.Dispose();
 				}
 			}
 			#endregion

@@ -128,7 +128,7 @@ namespace Eltenix.SimpleDraw {
 			float Width = ((SizeFProperty)property[propertyDic["サイズ"]]).Width;
 			float Height = ((SizeFProperty)property[propertyDic["サイズ"]]).Height;
 			float LineWidth = ((SingleProperty)property[propertyDic["線の太さ"]]).TypeSafeValue;
-			float Transparency = ((SingleProperty)property[propertyDic["不透明度"]]).TypeSafeValue;
+			float Opacity = ((SingleProperty)property[propertyDic["不透明度"]]).TypeSafeValue;
 
 			float AnchorX = ((PointFProperty)property[propertyDic["アンカーポイント"]]).X;
 			float AnchorY = ((PointFProperty)property[propertyDic["アンカーポイント"]]).Y;
@@ -148,7 +148,7 @@ namespace Eltenix.SimpleDraw {
 			int AvgDashSpace = ((LineOptionProperty)property[propertyDic["線の形"]]).AvgDashSpace;
 			int LineJoin = ((LineOptionProperty)property[propertyDic["線の形"]]).LineJoin;
 			float MiterLimit = ((LineOptionProperty)property[propertyDic["線の形"]]).MiterLimit;
-			int PenOffsetMode = ((LineOptionProperty)property[propertyDic["線の形"]]).PenAlignmentMode;
+			int PenAlignMode = ((LineOptionProperty)property[propertyDic["線の形"]]).PenAlignmentMode;
 
 			int LineFillMode = ((ColorPatternOptionProperty)property[propertyDic["線の塗りつぶし"]]).Mode;
 			int LinePatternNo = ((ColorPatternOptionProperty)property[propertyDic["線の塗りつぶし"]]).PatternNo;
@@ -195,7 +195,7 @@ namespace Eltenix.SimpleDraw {
 				&& !(Height == 0)
 				&& !(ZoomX == 0)
 				&& !(ZoomY == 0)
-				&& !(Transparency == 0)
+				&& !(Opacity == 0)
 			)
 			{
 				// The work bitmap is padded by one line width on every side so the stroke has
@@ -286,8 +286,8 @@ namespace Eltenix.SimpleDraw {
 							// division by LineWidth. For example, 100x100 with AvgDashNum 10, line
 							// 3 and space 1 gives 400/10/4 = 10. With width 5 the pattern is {6,
 							// 2}, that is 30px dashes and 10px gaps, which makes ten pairs.
-							float dashNum = 2 * (Width + Height) / AvgDashNum / (AvgDashLine + AvgDashSpace);
-							pen.DashPattern = new float[] { dashNum * AvgDashLine / LineWidth, dashNum * AvgDashSpace / LineWidth };
+							float dashUnit = 2 * (Width + Height) / AvgDashNum / (AvgDashLine + AvgDashSpace);
+							pen.DashPattern = new float[] { dashUnit * AvgDashLine / LineWidth, dashUnit * AvgDashSpace / LineWidth };
 							break;
 					}
 					pen.DashCap = (System.Drawing.Drawing2D.DashCap)Enum.Parse(typeof(System.Drawing.Drawing2D.DashCap), dashCapNameList[DashCap]);
@@ -296,7 +296,7 @@ namespace Eltenix.SimpleDraw {
 					pen.DashOffset = -1 * DashOffset / LineWidth;
 					pen.LineJoin = (System.Drawing.Drawing2D.LineJoin)Enum.Parse(typeof(System.Drawing.Drawing2D.LineJoin), lineJoinNameList[LineJoin]);
 					pen.MiterLimit = MiterLimit;
-					pen.Alignment = (System.Drawing.Drawing2D.PenAlignment)Enum.Parse(typeof(System.Drawing.Drawing2D.PenAlignment), penAlignNameList[PenOffsetMode]);
+					pen.Alignment = (System.Drawing.Drawing2D.PenAlignment)Enum.Parse(typeof(System.Drawing.Drawing2D.PenAlignment), penAlignNameList[PenAlignMode]);
 
 					dG.DrawRectangle(pen, LineWidth, LineWidth, Width - 1, Height - 1);
 
@@ -339,7 +339,7 @@ namespace Eltenix.SimpleDraw {
 				matrix.Matrix22 = 1;
 				// The identity colour matrix is kept except for alpha, which is scaled by opacity.
 				// For example, 50 halves every pixel's alpha.
-				matrix.Matrix33 = Transparency / 100;
+				matrix.Matrix33 = Opacity / 100;
 				matrix.Matrix44 = 1;
 				ImageAttributes att = new ImageAttributes();
 				att.SetColorMatrix(matrix);

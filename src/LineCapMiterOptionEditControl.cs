@@ -121,9 +121,9 @@ namespace Eltenix.SimpleDraw{
 			c.AddKeyFrames(miterLimit.PropertyName, miterLimit.GetKeyFrames());
 			c.AddKeyFrames(penAlignmentMode.PropertyName, penAlignmentMode.GetKeyFrames());
 			
-			KeyFrame b = new KeyFrame();
-			b.Property = c;
-			return new KeyFrame[]{b};
+			KeyFrame frame = new KeyFrame();
+			frame.Property = c;
+			return new KeyFrame[]{frame};
 		}
 		
 		/// <summary>

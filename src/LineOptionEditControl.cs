@@ -60,17 +60,17 @@ namespace Eltenix.SimpleDraw
       // Each sub-control's keyframes are stored under its PropertyName, which is the label passed
       // in the constructor. Renaming a label breaks the match with containers already saved.
       // SetKeyFrames relies on these same keys.
-      KeyFrameContainer operation = new KeyFrameContainer(n);
-      operation.AddKeyFrames(dashStyle.PropertyName,        dashStyle.GetKeyFrames());
-      operation.AddKeyFrames(dashCap.PropertyName,          dashCap.GetKeyFrames());
-      operation.AddKeyFrames(dashOffset.PropertyName,       dashOffset.GetKeyFrames());
-      operation.AddKeyFrames(avgDashNum.PropertyName,       avgDashNum.GetKeyFrames());
-      operation.AddKeyFrames(avgDashLine.PropertyName,      avgDashLine.GetKeyFrames());
-      operation.AddKeyFrames(avgDashSpace.PropertyName,     avgDashSpace.GetKeyFrames());
-      operation.AddKeyFrames(penAlignmentMode.PropertyName, penAlignmentMode.GetKeyFrames());
+      KeyFrameContainer container = new KeyFrameContainer(n);
+      container.AddKeyFrames(dashStyle.PropertyName,        dashStyle.GetKeyFrames());
+      container.AddKeyFrames(dashCap.PropertyName,          dashCap.GetKeyFrames());
+      container.AddKeyFrames(dashOffset.PropertyName,       dashOffset.GetKeyFrames());
+      container.AddKeyFrames(avgDashNum.PropertyName,       avgDashNum.GetKeyFrames());
+      container.AddKeyFrames(avgDashLine.PropertyName,      avgDashLine.GetKeyFrames());
+      container.AddKeyFrames(avgDashSpace.PropertyName,     avgDashSpace.GetKeyFrames());
+      container.AddKeyFrames(penAlignmentMode.PropertyName, penAlignmentMode.GetKeyFrames());
       // All settings travel in one KeyFrame whose Property is the container. The result always has
       // length 1.
-      KeyFrame frame = new KeyFrame(); frame.Property = operation;
+      KeyFrame frame = new KeyFrame(); frame.Property = container;
       return new KeyFrame[] { frame };
     }
 
