@@ -162,7 +162,7 @@ namespace Eltenix.SimpleDraw
             int avDashNum = ((LineOptionProperty)property[pname["線の形"]]).AvgDashNum;
             int avDashLine = ((LineOptionProperty)property[pname["線の形"]]).AvgDashLine;
             int avDashSp = ((LineOptionProperty)property[pname["線の形"]]).AvgDashSpace;
-            int lineJpM = ((LineOptionProperty)property[pname["線の形"]]).LineJoin;
+            int lineJoinM = ((LineOptionProperty)property[pname["線の形"]]).LineJoin;
             float miterL = ((LineOptionProperty)property[pname["線の形"]]).MiterLimit;
             int penAlignM = ((LineOptionProperty)property[pname["線の形"]]).PenAlignmentMode;
             int lineCoMode = ((ColorPatternOptionProperty)property[pname["線の塗りつぶし"]]).Mode;
@@ -311,7 +311,7 @@ namespace Eltenix.SimpleDraw
                     // Offset is also in pen-width units. It is negated so that a positive setting
                     // shifts the pattern the other way.
                     pen.DashOffset = -dashOffset / sLineW;
-                    pen.LineJoin = (LineJoin)Enum.Parse(typeof(LineJoin), lineJoinNameList[lineJpM]);
+                    pen.LineJoin = (LineJoin)Enum.Parse(typeof(LineJoin), lineJoinNameList[lineJoinM]);
                     pen.MiterLimit = miterL;
                     pen.Alignment = (PenAlignment)Enum.Parse(typeof(PenAlignment), penAlignNameList[penAlignM]);
                     if (arc)

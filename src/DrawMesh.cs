@@ -105,8 +105,8 @@ namespace Eltenix.SimpleDraw
             bool Visible = ((BooleanProperty)property[prd["表示"]]).TypeSafeValue;
             float spW = ((SizeFProperty)property[prd["メッシュ間隔"]]).Width;
             float spH = ((SizeFProperty)property[prd["メッシュ間隔"]]).Height;
-            int dasW = ((SizeProperty)property[prd["アイテム分割"]]).Width;
-            int dasH = ((SizeProperty)property[prd["アイテム分割"]]).Height;
+            int divW = ((SizeProperty)property[prd["アイテム分割"]]).Width;
+            int divH = ((SizeProperty)property[prd["アイテム分割"]]).Height;
             int thick = ((Int32Property)property[prd["線の太さ"]]).TypeSafeValue;
             int linetype = ((SelectableProperty)property[prd["線の形"]]).TypeSafeValue;
             Color lineColor = ((ColorProperty)property[prd["線の色"]]).TypeSafeValue;
@@ -143,7 +143,7 @@ namespace Eltenix.SimpleDraw
                 TextureBrush tb;
                 // Either division count being zero selects the spacing mode; both must be non-zero
                 // to divide the frame.
-                if (dasW == 0 | dasH == 0)
+                if (divW == 0 | divH == 0)
                 {
                     //アイテムサイズ指定モード
 
@@ -180,17 +180,17 @@ namespace Eltenix.SimpleDraw
                     // the frame.
                     IG.DrawRectangle(pen, thick / 2f, thick / 2f, image.Width - thick, image.Height - thick);
 
-                    for (int i = 1; i < dasW; i++)
+                    for (int i = 1; i < divW; i++)
                     {
                         // Lines split the inset width evenly; with width 100, thick 2 and 4
                         // divisions, the first line is at 1 + 98/4 = 25.5.
-                        float x = thick / 2f + (float)(image.Width - thick) / dasW * i;
+                        float x = thick / 2f + (float)(image.Width - thick) / divW * i;
                         IG.DrawLine(pen, x, 0, x, image.Height);
                     }
 
-                    for (int i = 1; i < dasH; i++)
+                    for (int i = 1; i < divH; i++)
                     {
-                        float y = thick / 2f + (float)(image.Height - thick) / dasH * i;
+                        float y = thick / 2f + (float)(image.Height - thick) / divH * i;
                         IG.DrawLine(pen, 0, y, image.Width, y);
                     }
 

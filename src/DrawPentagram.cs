@@ -161,7 +161,7 @@ namespace Eltenix.SimpleDraw
 			Color psBack = ((ColorPatternOptionProperty)property[dic["図形の塗りつぶし"]]).BackColor;
 			float psBaTp = ((ColorPatternOptionProperty)property[dic["図形の塗りつぶし"]]).BackTransparency;
 			int psType = ((ColorPatternOptionProperty)property[dic["図形の塗りつぶし"]]).FillMode;
-			bool lt2Top = ((BooleanProperty)property[dic["線を下にする"]]).TypeSafeValue;
+			bool lineUnder = ((BooleanProperty)property[dic["線を下にする"]]).TypeSafeValue;
 			int iMode = ((GraphicsQualityOptionProperty)property[dic["品質"]]).InterpolationMode;
 			int sMode = ((GraphicsQualityOptionProperty)property[dic["品質"]]).SmoothingMode;
 			int pMode = ((GraphicsQualityOptionProperty)property[dic["品質"]]).PixelOffsetMode;
@@ -201,9 +201,9 @@ namespace Eltenix.SimpleDraw
 								 new PointF((float)(lth * 2 + r + r * Math.Cos(Math.PI / 180 * (deg))), (float)(lth * 2 + r + r * Math.Sin(Math.PI / 180 * (deg)))) };
 				// psType indexes the FillMode names, so its order must match Enum.GetNames.
 				FillMode fm = (FillMode)Enum.Parse(typeof(FillMode), fillModeNameList[psType]);
-				// With lt2Top false the fill is painted first, and the outline drawn afterwards
+				// With lineUnder false the fill is painted first, and the outline drawn afterwards
 				// covers it.
-				if (!lt2Top)
+				if (!lineUnder)
 				{
 					if (psMode == (int)ColorPatternMode.色)
 					{
@@ -267,9 +267,9 @@ namespace Eltenix.SimpleDraw
 					tGp.DrawPolygon(linePen, cnr);
 					linePen.Dispose();
 				}
-				// With lt2Top true the fill is painted after the outline, so it covers the inner
+				// With lineUnder true the fill is painted after the outline, so it covers the inner
 				// half of the stroke.
-				if (lt2Top)
+				if (lineUnder)
 				{
 					if (psMode == (int)ColorPatternMode.色)
 					{

@@ -19,7 +19,8 @@ namespace Eltenix.SimpleDraw
 		private int dashCap;
 		private float dashOffset;
 		/// <summary>
-		/// AvgDash* default to 10, 2 and 1 in the constructor; their use is not shown here.
+		/// The even dash: the outline is split into avgDashNum repeats of avgDashLine parts line
+		/// and avgDashSpace parts gap.
 		/// </summary>
 		private int avgDashNum, avgDashLine, avgDashSpace;
         private int lineJoin;

@@ -11,7 +11,7 @@ using static Tests.Pixels;
 
 namespace Tests
 {
-    // The rules the effects rest on, each case on one path.
+    // The rules the effects rest on.
     public class DrawingRuleTests
     {
         // A red 100x100 rectangle with the anchor marker on, on a 200x200 frame.

@@ -6,7 +6,7 @@ using static Tests.Pixels;
 
 namespace Tests
 {
-    // One test a job: each effect run through the example host's wiring.
+    // Each effect run through the example host's wiring.
     public class EffectTests
     {
         [Fact]
